@@ -285,14 +285,13 @@ namespace GARVOZA.DataService
                     intAutoIdx = 1;
                 }
 
-                // The counter row is read a second time and saved only when the new value is
-                // larger, so after wrapping to 1 the stored value is not lowered and the same
-                // number repeats on the next calls. The read and write are not atomic, so two
-                // callers can receive the same number.
+                // The counter row is read a second time and saved when the new value is larger,
+                // or when it wraps back to 1 so that the sequence restarts. The read and write
+                // are not atomic, so two callers can receive the same number.
                 DataView dv = DbHelperSQL.Query("select F_ManageTaskIndex from T_Base_Manage_Task_Index_Auto_Task").Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    if (intAutoIdx > System.Convert.ToInt32(dv[0]["F_ManageTaskIndex"]))
+                    if (intAutoIdx > System.Convert.ToInt32(dv[0]["F_ManageTaskIndex"]) || intAutoIdx == 1)
                     {
                         DbHelperSQL.ExecuteSql("UPDATE T_Base_Manage_Task_Index_Auto_Task SET F_ManageTaskIndex =" + intAutoIdx.ToString());
                     }
