@@ -3,8 +3,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using GARVOZA.Model;
 using GARVOZA.DataService;
-using GARVOZA.BLL.WCS;
-using HaiRou.Common;
+using GARVOZA.HaiRouAPI.HaiRouModel;
 
 namespace GARVOZA.FentaRen.JsonModel
 {
@@ -17,6 +16,10 @@ namespace GARVOZA.FentaRen.JsonModel
         public string SlotCode { get => slotCode; set => slotCode = value; }
         public string ContainerCode { get => containerCode; set => containerCode = value; }
         public List<ContainerAttribute> ContainerAttributes { get => containerAttributes; set => containerAttributes = value; }
+    }
+    //容器属性
+    public class ContainerAttribute
+    {
     }
     //出库申请
     public class UnloadContainerReq

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using GARVOZA.HaiRouAPI.HaiRouModel;
 
 namespace GARVOZA.FentaRen.JsonModel
 {

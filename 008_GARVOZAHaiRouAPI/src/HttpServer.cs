@@ -20,7 +20,7 @@ namespace GARVOZA.HaiRouAPI
         public static void start()
         {
             httpobj = new HttpListener();
-            string prefix1 = "http://192.168.0.12:17020/";
+            string prefix1 = Common.AppSettings.GetValue("HaiRouServerUrl");
 
             httpobj.Prefixes.Add(prefix1);
             httpobj.Start();

@@ -16,7 +16,7 @@ namespace GARVOZA.NorraLia
         {
             httpobj = new HttpListener();
             //监听的网址
-            string url = "http://192.168.0.203:17020/";
+            string url = AppSettings.GetValue("NorraLiaServerUrl");
             httpobj.Prefixes.Add(url);
             try
             {

@@ -6,7 +6,7 @@ namespace GARVOZA.NorraLia
 {
     public class SendDataToAgv
     {
-        private static string agvip = "http://192.168.0.52:8000";
+        private static string agvip = AppSettings.GetValue("NorraLiaAgvUrl");
         /// <summary>
         /// 下发出库入库移库盘点任务
         /// </summary>
