@@ -1,7 +1,7 @@
 using CommonClassLib;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using DBFactory;
+using dbo = GARVOZA.DBUtility.DbHelperSQL;
 using HandyControl.Controls;
 using ModuleTech.Gen2;
 using Newtonsoft.Json;
@@ -435,7 +435,6 @@ namespace RFIDReaderTC.ViewModel
         private readonly object lockObj = new object();
         private readonly System.Threading.Timer timer_Read;
         private bool isProcessing = false;
-        private static DBOperator dbo = new DBOperator();
 
         private void StartProcessing()
         {

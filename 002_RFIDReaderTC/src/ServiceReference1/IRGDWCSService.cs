@@ -1,4 +1,4 @@
-namespace ServiceReference1 {
+namespace RFIDReaderTC.ServiceReference1 {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.2.0-preview1.23462.5")]
