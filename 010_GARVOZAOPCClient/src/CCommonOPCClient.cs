@@ -680,6 +680,7 @@ namespace GARVOZA.OPCClient
                 // An empty itemnames throws here, and the catch turns that into a null return.
                 if (itemvalueresult[0].Quality == Opc.Da.Quality.Bad)
                 {
+                    _tempSubscription.RemoveItems(_tempSubscription.Items);
                     _opcError = "同步读数据时：OPC Server没连接到PLC!";
                     return null;
                 }
