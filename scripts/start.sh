@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
-# Starts the WCS against the private database (loaded with the schema on first use).
+# Starts the WCS against the private database (loaded with the schema on first use) and the WMS stand-in.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/build.sh
 bash scripts/db.sh
+WMS=$(bash scripts/wms.sh)
+trap '[ -z "$WMS" ] || kill "$WMS"' EXIT
 cd 013_GARVOZAWCS/bin/Debug/net48
-exec mono GARVOZA.WCS.exe
+mono GARVOZA.WCS.exe

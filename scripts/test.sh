@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
-# Builds everything and runs every test under Mono against a freshly loaded database.
+# Builds everything and runs every test under Mono against a freshly loaded database and the WMS stand-in.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/build.sh
 bash scripts/db.sh --reset
+WMS=$(bash scripts/wms.sh)
+trap '[ -z "$WMS" ] || kill "$WMS"' EXIT
 cd tests/bin/Debug/net48
 mono xunit.console.exe GARVOZA.Tests.dll -parallel none -noshadow "$@"

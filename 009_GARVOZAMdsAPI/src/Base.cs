@@ -1,4 +1,5 @@
 using System;
+using CommonClassLib;
 using GARVOZA.Common;
 using GARVOZA.DataService;
 

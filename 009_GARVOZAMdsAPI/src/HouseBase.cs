@@ -89,9 +89,9 @@ namespace GARVOZA.MdsAPI
             sXmlOut = string.Empty;
             try
             {
-                // The method name selects a class under RGDWCSServices.WCS, and its Notify method
+                // The method name selects a class under GARVOZA.MdsAPI.WCS, and its Notify method
                 // is invoked by reflection.
-                string sClassFullNameWcsService = string.Format("RGDWCSServices.WCS.{0}", sMethodName);
+                string sClassFullNameWcsService = string.Format("GARVOZA.MdsAPI.WCS.{0}", sMethodName);
                 blnRet = Invoke(sClassFullNameWcsService, "Notify", sXmlIn, out sXmlOut);
             }
             catch (Exception ex)
@@ -548,10 +548,10 @@ namespace GARVOZA.MdsAPI
             // A task number other than the running order refers to a queued entry.
             if (TASK_NO != dv[0]["F_TASK_NO"].ToString())
             {
-                DataView dv2 = DbHelperSQL.Query("select * from t_task_list where task_type in ('Waiting','Runnning') and task_no='" + SqlText(TASK_NO) + "'").Tables[0].DefaultView;
+                DataView dv2 = DbHelperSQL.Query("select * from t_task_list where TASK_STATUS in ('Waiting','Runnning') and task_no='" + SqlText(TASK_NO) + "'").Tables[0].DefaultView;
                 if (dv2.Count > 0)
                 {
-                    DbHelperSQL.ExecuteSql("update t_task_list set task_type='stopped' where task_id=" + dv2[0]["task_id"]?.ToString());
+                    DbHelperSQL.ExecuteSql("update t_task_list set TASK_STATUS='stopped' where task_id=" + dv2[0]["task_id"]?.ToString());
                     return true;
                 }
                 else
@@ -649,7 +649,7 @@ namespace GARVOZA.MdsAPI
                 // Pending count tasks are deleted first; the order is freed only when no tasks
                 // remain and station 12004 is empty.
                 case "Inventory":
-                    DbHelperSQL.ExecuteSql("delete from t_manage_task where FIntoStepOK=0 and FMANAGETASKTYPE='5' and fmanageid='" + SqlText(TASK_NO) + "'");
+                    DbHelperSQL.ExecuteSql("delete from t_manage_task where FIntoStepOK=0 and FCONTROLTASKTYPE='5' and fmanageid='" + SqlText(TASK_NO) + "'");
                     DataTable dt1 = DbHelperSQL.Query("select * from t_manage_task where fmanageid='" + SqlText(TASK_NO) + "'").Tables[0];
                     if (dt1.Rows.Count == 0)
                     {

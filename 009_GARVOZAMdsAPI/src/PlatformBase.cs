@@ -1,8 +1,6 @@
 using System;
 using System.Reflection;
 using System.Diagnostics;
-using GARVOZA.MdsAPI.BLL;
-using GARVOZA.MdsAPI.Model;
 using GARVOZA.MdsAPI.Common;
 using GARVOZA.MdsAPI.WMS;
 using GARVOZA.MdsAPI.WCS;

@@ -46,7 +46,6 @@ CREATE TABLE T_Manage_Task (
     F_RELATIVECONTORLID   INT          NULL DEFAULT -1,    -- double-fork partner FID; -1 = none (HouseBase inserts omit it and CGeneralFunction builds SQL from it)
     FPALLETBARCODE        VARCHAR(100) NULL DEFAULT NULL,
     FCONTROLTASKTYPE      VARCHAR(20)  NULL DEFAULT NULL,
-    FMANAGETASKTYPE       VARCHAR(20)  NULL DEFAULT NULL,  -- only named by HouseBase.STOPTASK (Inventory delete)
     FTASKLEVEL            INT          NULL DEFAULT NULL,
     FISRETURN             CHAR(1)      NULL DEFAULT NULL,
     FSTARTWAREHOUSE       VARCHAR(100) NULL DEFAULT NULL,
@@ -211,15 +210,14 @@ CREATE TABLE T_ITEMTASKTYPE (
     FINTERCODE VARCHAR(100) NULL DEFAULT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
--- WMS orders queued while another order runs. Inserts write TASK_STATUS; STOPTASK reads and writes task_type.
+-- WMS orders queued while another order runs (TASK_STATUS Waiting; STOPTASK sets stopped).
 CREATE TABLE T_TASK_LIST (
     task_id         INT          NOT NULL AUTO_INCREMENT PRIMARY KEY,
     TASK_NO         VARCHAR(100) NULL DEFAULT NULL,
     METHOD_NAME     VARCHAR(100) NULL DEFAULT NULL,
     XMLIN           TEXT         NULL DEFAULT NULL,
     TASK_STATUS     VARCHAR(100) NULL DEFAULT NULL,
-    TASK_START_TIME DATETIME     NULL DEFAULT NULL,
-    task_type       VARCHAR(100) NULL DEFAULT NULL
+    TASK_START_TIME DATETIME     NULL DEFAULT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
 -- RFID stations; split_flag is read as text "True"/"False" (bool).

@@ -60,7 +60,7 @@ namespace GARVOZA.MdsAPI.Common
                 cplist.GenerateInMemory = true;
                 //设置引用  
                 cplist.ReferencedAssemblies.Add("System.dll");
-                cplist.ReferencedAssemblies.Add("System.XML.dll");
+                cplist.ReferencedAssemblies.Add("System.Xml.dll");
                 cplist.ReferencedAssemblies.Add("System.Web.Services.dll");
                 cplist.ReferencedAssemblies.Add("System.Data.dll");
 

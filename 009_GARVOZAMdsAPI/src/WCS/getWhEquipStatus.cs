@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GARVOZA.MdsAPI.Model;
-using GARVOZA.MdsAPI.BLL;
 using GARVOZA.MdsAPI.Common;
-using GARVOZA.MdsAPI.DAL;
 using System.Xml.Serialization;
 
 namespace GARVOZA.MdsAPI.WCS

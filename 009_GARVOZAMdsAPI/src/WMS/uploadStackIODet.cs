@@ -1,8 +1,5 @@
 using System;
 using GARVOZA.MdsAPI.Common;
-using GARVOZA.MdsAPI.Model;
-using GARVOZA.MdsAPI.BLL;
-using GARVOZA.MdsAPI.Enum;
 using System.Xml.Serialization;
 using GARVOZA.MdsAPI.WMS;
 
