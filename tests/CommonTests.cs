@@ -9,6 +9,11 @@ namespace GARVOZA.Tests
 {
     public class CommonTests
     {
+        public CommonTests()
+        {
+            TestDb.UseAppConfig();
+        }
+
         [Fact]
         public void AppSettings_ReadsAndWritesTheConfigBesideTheExecutable()
         {

@@ -331,6 +331,7 @@ namespace GARVOZA.Tests
         [Fact]
         public void StringUtil_ConfigControlsListsAndInvoke()
         {
+            TestDb.UseAppConfig();
             Assert.Equal("http://127.0.0.1:8090/WmsService.asmx?wsdl", StringUtil.GetConfig("PlatformUrl"));
             Assert.Throws<InvalidOperationException>(() => StringUtil.GetConfig("NoSuchKey"));
             File.WriteAllText("MdsApiTests.config", "<configuration><appSettings><add key=\"DarkCasketSize\" value=\"1\" /><add key=\"DarkCasketSum\" value=\"2\" /><add key=\"HostName\" value=\"h\" /></appSettings></configuration>");

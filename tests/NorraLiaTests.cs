@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using GARVOZA.DataService;
 using GARVOZA.NorraLia;
 using GARVOZA.NorraLia.DalvaVikModel;
@@ -81,10 +85,14 @@ namespace GARVOZA.Tests
             Assert.Equal(1, AgvCall.ManageTasks());
 
             TestDb.Exec("delete from T_Manage_Task");
-            AgvCall.Task("NL4", "1", "05-03-04");
+            AgvCall.Task("NL4", "1", "04-07-06");
             AgvCall.Warehouse("RUN", "In");
+            string log = "D:\\调度与平台接口日志\\log" + "\\\\" + "WCS调用WMS" + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            Func<int> uploads = () => File.Exists(log) ? Regex.Matches(File.ReadAllText(log, Encoding.GetEncoding("gb2312")), "uploadStackIODet[^方]*<LOC_NO>0216</LOC_NO>").Count : 0;
+            int before = uploads();
             Assert.True((bool)Call("BoxReleasedNotify", new { containerCode = "NL4" })["success"]);
             Assert.Equal(0, AgvCall.ManageTasks());
+            Assert.True(SpinWait.SpinUntil(() => uploads() > before, 30000));
             Assert.True((bool)Call("BoxStatusNotify", new { containerCode = "NL4", status = "done" })["success"]);
             Assert.Equal("不是POST请求或传入数据有误", AgvCall.Get("NorraLiaServerUrl", "agv/BoxStatusNotify"));
             Assert.Equal("", AgvCall.Post("NorraLiaServerUrl", "agv/nothing", new { }));

@@ -1,4 +1,7 @@
+using System;
+using System.Configuration;
 using System.Data;
+using System.Reflection;
 using GARVOZA.DBUtility;
 using MySqlConnector;
 
@@ -42,6 +45,17 @@ namespace GARVOZA.Tests
                 new MySqlDataAdapter(Command(connection, sql, values)).Fill(table);
                 return table;
             }
+        }
+
+        /// <summary>
+        /// Mono swaps ConfigurationManager's configuration system for System.Web's the first time a
+        /// web-service proxy runs (mono/mono#20205); the program's appSettings then read empty.
+        /// Tests that read them through ConfigurationManager put the program's own back first.
+        /// </summary>
+        public static void UseAppConfig()
+        {
+            object system = Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true);
+            typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, system);
         }
 
         /// <summary>Empties the task tables and puts the warehouse back to FREE.</summary>

@@ -8,7 +8,8 @@ namespace GARVOZA.WCS
 {
     /// <summary>
     /// WCS 启动程序：loads the device, error and IO-status caches from the database, connects the
-    /// OPC link to the PLC and runs until Enter is pressed or the input ends.
+    /// OPC link to the PLC, opens the HaiRou and NorraLia AGV listeners and runs until Enter is
+    /// pressed or the input ends.
     /// </summary>
     public class Program
     {
@@ -24,8 +25,13 @@ namespace GARVOZA.WCS
             else
                 Console.WriteLine("OPC link to " + progID + " on " + host + " not connected: "
                     + (String.IsNullOrEmpty(CCommonOPCClient.OpcError) ? "no such server there." : CCommonOPCClient.OpcError));
+            HaiRouAPI.HttpServer.start();
+            NorraLia.HttpServer.start();
+            Console.WriteLine("AGV listeners: HaiRou " + AppSettings.GetValue("HaiRouServerUrl") + ", NorraLia " + AppSettings.GetValue("NorraLiaServerUrl"));
             Console.WriteLine("GARVOZA WCS is running. Press Enter to stop.");
             Console.ReadLine();
+            HaiRouAPI.HttpServer.close();
+            NorraLia.HttpServer.close();
         }
 
         /// <summary>

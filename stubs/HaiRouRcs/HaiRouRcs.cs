@@ -2,11 +2,7 @@
 // A small HTTP service on the loopback prefixes given as arguments, answering the endpoints that
 // 008's SendDataToAgv calls with the JSON its callers read, computed from each request: it keeps
 // the containers added, where each has arrived, and the task codes created.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Text;
 using Newtonsoft.Json.Linq;
 
 class HaiRouRcs
@@ -17,19 +13,7 @@ class HaiRouRcs
 
     static void Main(string[] prefixes)
     {
-        var listener = new HttpListener();
-        foreach (string prefix in prefixes) listener.Prefixes.Add(prefix);
-        listener.Start();
-        Console.WriteLine("HaiRou control system stand-in on " + string.Join(" ", prefixes));
-        while (true)
-        {
-            HttpListenerContext context = listener.GetContext();
-            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            byte[] answer = Encoding.UTF8.GetBytes(Answer(context.Request.Url.AbsolutePath, JObject.Parse(body)).ToString());
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(answer, 0, answer.Length);
-            context.Response.Close();
-        }
+        JsonService.Serve("HaiRou control system", prefixes, Answer);
     }
 
     static JObject Result(bool ok, string msg, JToken data = null)
@@ -57,8 +41,8 @@ class HaiRouRcs
             case "/wms/createActionTask":
                 return CreateTasks(request["tasks"], request["taskGroupCode"]);
             case "/task/cancel":
-                foreach (JToken code in request["taskCodes"])
-                    if (!tasks.Remove((string)code)) return Result(false, "no task " + code);
+                foreach (JToken taskCode in request["taskCodes"])
+                    if (!tasks.Remove((string)taskCode)) return Result(false, "no task " + taskCode);
                 return Result(true, "success");
             case "/container/add":
                 foreach (JToken container in request["containerAdds"])

@@ -2,11 +2,7 @@
 // A small HTTP service on the loopback prefixes given as arguments, answering the order endpoints
 // that 011's SendDataToAgv calls: a created order gets the next task id; append, complete and
 // cancel act on an open order by its task id.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Text;
 using Newtonsoft.Json.Linq;
 
 class NorraLiaRcs
@@ -16,19 +12,7 @@ class NorraLiaRcs
 
     static void Main(string[] prefixes)
     {
-        var listener = new HttpListener();
-        foreach (string prefix in prefixes) listener.Prefixes.Add(prefix);
-        listener.Start();
-        Console.WriteLine("NorraLia control system stand-in on " + string.Join(" ", prefixes));
-        while (true)
-        {
-            HttpListenerContext context = listener.GetContext();
-            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            byte[] answer = Encoding.UTF8.GetBytes(Answer(context.Request.Url.AbsolutePath, JObject.Parse(body)).ToString());
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(answer, 0, answer.Length);
-            context.Response.Close();
-        }
+        JsonService.Serve("NorraLia control system", prefixes, Answer);
     }
 
     static JObject Response(string failure, JObject result)
