@@ -99,15 +99,15 @@ namespace GARVOZA.Tests
         {
             foreach (string dir in new[] { "DarkCasket", "OPCDarkCasket" })
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
-            CCarryConvert.WriteDarkCasket("LAN", "Send", "10.0.0.1:80", new byte[] { 1, 255 });
-            CCarryConvert.WriteDarkCasket("LAN", "Text", "10.0.0.1:80", "hello");
+            CCarryConvert.WriteDarkCasket("LAN", "Send", "127.0.0.1:80", new byte[] { 1, 255 });
+            CCarryConvert.WriteDarkCasket("LAN", "Text", "127.0.0.1:80", "hello");
             CCarryConvert.WriteDarkCasket("OPC", "S7", "Write", "DB1", new byte[] { 7 });
             CCarryConvert.WriteDarkCasket("OPC", "S7", "Words", "DB1", new ushort[] { 300, 2 });
             CCarryConvert.WriteDarkCasket("OPC", "S7", "Text", "DB1", "abc");
             string[] plain = File.ReadAllLines(Today("DarkCasket", "01"));
             Assert.StartsWith("通讯时间", plain[0]);
-            Assert.EndsWith("**LAN**Send**10.0.0.1:80**-1-255", plain[1]);
-            Assert.EndsWith("**LAN**Text**10.0.0.1:80**hello", plain[2]);
+            Assert.EndsWith("**LAN**Send**127.0.0.1:80**-1-255", plain[1]);
+            Assert.EndsWith("**LAN**Text**127.0.0.1:80**hello", plain[2]);
             string opc = File.ReadAllText(Today("OPCDarkCasket", "01"));
             Assert.Contains("**S7**Write**DB1**-7", opc);
             Assert.Contains("**S7**Words**DB1**-300-2", opc);
