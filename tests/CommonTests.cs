@@ -149,8 +149,9 @@ namespace GARVOZA.Tests
         [Fact]
         public void LogUtil_AppendsDailyLinesWithAndWithoutTime()
         {
-            string root = Path.Combine(Path.GetTempPath(), "garvoza-log-" + Guid.NewGuid().ToString("N"));
+            string root = "UtilLog";
             string file = root + "\\\\" + "Agv" + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            if (File.Exists(file)) File.Delete(file);
             LogUtil.WriteLog(root, "Agv", "first");
             LogUtil.WriteLogNoTime(root, "Agv", "second");
             LogUtil.WriteLogFile("Agv", "third", root, FileMode.OpenOrCreate);
