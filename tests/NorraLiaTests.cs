@@ -88,7 +88,13 @@ namespace GARVOZA.Tests
             AgvCall.Task("NL4", "1", "04-07-06");
             AgvCall.Warehouse("RUN", "In");
             string log = "D:\\调度与平台接口日志\\log" + "\\\\" + "WCS调用WMS" + "\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
-            Func<int> uploads = () => File.Exists(log) ? Regex.Matches(File.ReadAllText(log, Encoding.GetEncoding("gb2312")), "uploadStackIODet[^方]*<LOC_NO>0216</LOC_NO>").Count : 0;
+            // read while sharing writes, so that LogUtil's own write of the entry is not refused
+            Func<int> uploads = () =>
+            {
+                if (!File.Exists(log)) return 0;
+                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.GetEncoding("gb2312")))
+                    return Regex.Matches(reader.ReadToEnd(), "uploadStackIODet[^方]*<LOC_NO>0216</LOC_NO>").Count;
+            };
             int before = uploads();
             Assert.True((bool)Call("BoxReleasedNotify", new { containerCode = "NL4" })["success"]);
             Assert.Equal(0, AgvCall.ManageTasks());
