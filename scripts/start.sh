@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/build.sh
 bash scripts/db.sh
-WMS=$(bash scripts/wms.sh)
-trap '[ -z "$WMS" ] || kill "$WMS"' EXIT
+STANDINS=$(bash scripts/standins.sh WmsService)
+trap '[ -z "$STANDINS" ] || kill $STANDINS' EXIT
 cd 013_GARVOZAWCS/bin/Debug/net48
 mono GARVOZA.WCS.exe

@@ -4,8 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/build.sh
 bash scripts/db.sh --reset
-WMS=$(bash scripts/wms.sh)
-AGV=$(bash scripts/agv.sh)
-trap 'kill $WMS $AGV' EXIT
+STANDINS=$(bash scripts/standins.sh WmsService HaiRouRcs NorraLiaRcs)
+trap '[ -z "$STANDINS" ] || kill $STANDINS' EXIT
 cd tests/bin/Debug/net48
 mono xunit.console.exe GARVOZA.Tests.dll -parallel none -noshadow "$@"

@@ -11,6 +11,7 @@ namespace GARVOZA.HaiRouAPI
     public class SendDataToAgv
     {
       static string agvip = Common.AppSettings.GetValue("HaiRouAgvUrl");//AGV循环程序ip
+      static string rcsip = Common.AppSettings.GetValue("HaiRouRcsUrl");
         /// <summary>
         /// 机器人状态查询
         /// </summary>
@@ -117,7 +118,7 @@ namespace GARVOZA.HaiRouAPI
         public static ApplyResult SendTasksToAgv(HaiRouModel.Inv.CreateActionTask tasks)
         {
 
-            string url = Common.AppSettings.GetValue("HaiRouRcsUrl") + "/wms/createActionTask";
+            string url = rcsip + "/wms/createActionTask";
 
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(tasks);
             string Quest = HttpServer.sendJsonToService(url, json, "SendTaskToAgv4Inv");
@@ -165,7 +166,7 @@ namespace GARVOZA.HaiRouAPI
         /// <returns></returns>
         public static ApplyResult LetGo()
         {
-            string url = Common.AppSettings.GetValue("HaiRouRcsUrl") + "/station/letRobotGo";
+            string url = rcsip + "/station/letRobotGo";
             LetRobotGo letRobotGo = new LetRobotGo();
             letRobotGo.robotCode = "kubot-1";
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(letRobotGo);
@@ -181,7 +182,7 @@ namespace GARVOZA.HaiRouAPI
             ApplyResult res1 = TestBoxArrive("1-1", "343810010264");//到达位置
             if (res1.code.ToString() == "0")
             {
-                string url = Common.AppSettings.GetValue("HaiRouRcsUrl") + "/wms/createActionTask";
+                string url = rcsip + "/wms/createActionTask";
                 HaiRouModel.Inv.CreateActionTask tasks = new HaiRouModel.Inv.CreateActionTask();
                 tasks.robotCode = "kubot-1";
                 tasks.taskGroupCode =System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
@@ -210,7 +211,7 @@ namespace GARVOZA.HaiRouAPI
 
         public static ApplyResult TestSingleUnloadTask()
         { 
-                    string url = Common.AppSettings.GetValue("HaiRouRcsUrl") + "/wms/createActionTask";
+                    string url = rcsip + "/wms/createActionTask";
                     HaiRouModel.Inv.CreateActionTask tasks = new HaiRouModel.Inv.CreateActionTask();
                     tasks.robotCode = "kubot-1";
                     tasks.taskGroupCode =System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
@@ -231,7 +232,7 @@ namespace GARVOZA.HaiRouAPI
 
         public static ApplyResult ContainerCrteate(string containercode)
         {
-            string url = Common.AppSettings.GetValue("HaiRouRcsUrl") + "/container/add";
+            string url = rcsip + "/container/add";
             ContainerAdds tasks = new ContainerAdds();
            List<containerAdds> c=new List<containerAdds>();
             containerAdds r= new containerAdds();
