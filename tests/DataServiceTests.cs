@@ -122,10 +122,9 @@ namespace GARVOZA.Tests
         [Fact]
         public void ManageTask_LastBoxMarksOpenTasksToTheBoundStation()
         {
-            TestDb.Exec("insert into T_Base_PLC_Ask (F_BindingDevice, F_AskKind) values (12046, 2)");
             var mts = new ManageTaskService();
             Assert.True(mts.CreateMove("T", "1", "12001", "12046", "P1", out _));
-            Assert.True(mts.CreateMove("T", "1", "12001", "12032", "P2", out _));
+            Assert.True(mts.CreateMove("T", "1", "12001", "12002", "P2", out _));
             Assert.True(mts.CreateMove("T", "1", "12001", "12046", "P3", true, out string r), r);
             Assert.Equal(3, Convert.ToInt32(Task("P1")["LAST_BOX_REMARK"]));
             Assert.Equal(3, Convert.ToInt32(Task("P3")["LAST_BOX_REMARK"]));

@@ -247,7 +247,7 @@ namespace GARVOZA.Tests
         public void StopIn_WaitsForStationGoodsAndTasks()
         {
             Assert.True(house.START_INTASK("1", "02", "1", "IN1", "12001", "", Locs("0100"), "", out r), r);
-            TestDb.Exec("insert into T_Base_PLC_Ask (F_BindingDevice, F_AskKind, F_Barcode) values (12002, 2, 'B1')");
+            TestDb.Exec("update T_Base_PLC_Ask set F_Barcode='B1' where F_BindingDevice=12046");
             Stop("IN1", Busy);
             AssertWarehouse("IN1", "In", "STOPPING");
             TestDb.Exec("update T_Base_PLC_Ask set F_Barcode=''");
@@ -261,14 +261,15 @@ namespace GARVOZA.Tests
         public void StopOut_DropsUnsplitTasksAndFreesWhenThePlatformIsEmpty()
         {
             Assert.True(house.START_OUTTASK("1", "02", "O1", "12032", "", Locs("0100"), "", out r), r);
-            TestDb.Exec("insert into T_Base_PLC_Ask (F_BindingDevice, F_AskKind, F_HAVE_GOODS) values (12032, 1, true)");
             TestDb.Exec("update T_Manage_Task set FIntoStepOK='1'");
             Stop("O1", Busy);
             Assert.Single(Tasks().Rows);
             AssertWarehouse("O1", "Out", "STOPPING");
             TestDb.Exec("update T_Manage_Task set FIntoStepOK='0'");
+            TestDb.Exec("update T_Base_PLC_Ask set F_HAVE_GOODS=true where F_BindingDevice=12032");
             Stop("O1", Busy);
             Assert.Empty(Tasks().Rows);
+            AssertWarehouse("O1", "Out", "STOPPING");
             TestDb.Exec("update T_Base_PLC_Ask set F_HAVE_GOODS=false");
             Stop("O1", "");
             AssertWarehouse("0", "", "FREE");

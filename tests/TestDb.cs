@@ -61,8 +61,9 @@ namespace GARVOZA.Tests
         /// <summary>Empties the task tables and puts the warehouse back to FREE.</summary>
         public static void ClearTasks()
         {
-            foreach (var t in new[] { "T_Manage_Task", "T_Monitor_Task", "ST_CELL", "T_TASK_LIST", "T_Base_PLC_Ask" })
+            foreach (var t in new[] { "T_Manage_Task", "T_Monitor_Task", "ST_CELL", "T_TASK_LIST" })
                 Exec("delete from " + t);
+            Exec("update T_Base_PLC_Ask set F_Barcode='', F_HAVE_GOODS=false");
             Exec("update T_Warehouse set F_WarehouseIndex='1', F_TASK_NO='0', F_TASK_TYPE='', F_TASK_STATUS='FREE', F_EQUIP_TYPE=NULL");
             Exec("update T_Base_Manage_Task_Index_Auto_Task set F_ManageTaskIndex=@p0", 0);
         }

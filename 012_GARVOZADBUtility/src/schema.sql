@@ -290,6 +290,8 @@ VALUES (12004, 2, '输送线2', 8, 8, 1);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName) VALUES (12032, 2, '12032出库站台');
 -- 12046: outbound platform used instead of 12032 for equipment type 05.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName) VALUES (12046, 2, '12046出库站台');
+-- Station requests (F_AskKind 2) of the two outbound platforms: no barcode, no goods.
+INSERT INTO T_Base_PLC_Ask (F_BindingDevice, F_AskKind, F_Barcode, F_HAVE_GOODS) VALUES (12032, 2, '', false), (12046, 2, '', false);
 -- 65534: PLC state block read by 010 CCommonOPCClient ("DB2,byte0,2"): byte 0 -> 12003, byte 1 -> 12004.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName, F_DBW2Address, F_DBWGetLength)
 VALUES (65534, 28, 'PLC状态块', 0, 2.00);
