@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Starts the stand-ins named (WmsService, HaiRouRcs, NorraLiaRcs) in the background at App.config's
-# addresses, each only when nothing answers there yet, and prints the process ids it started.
+# Starts the stand-ins named (WmsService, HaiRouRcs, NorraLiaRcs at 013's App.config addresses, RGDWCSService
+# at the RFID station's endpoint) in the background, each only when nothing answers there yet, and prints the
+# process ids it started.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"?]*\).*/\1/p" 013_GARVOZAWCS/App.config; }
@@ -10,6 +11,7 @@ for name in "$@"; do
     WmsService) urls=("$(setting PlatformUrl)") ;;
     HaiRouRcs) urls=("$(setting HaiRouAgvUrl)/" "$(setting HaiRouRcsUrl)/") ;;
     NorraLiaRcs) urls=("$(setting NorraLiaAgvUrl)/") ;;
+    RGDWCSService) urls=("$(sed -n 's/.*endpoint address="\([^"]*\).*/\1/p' 004_RFIDReaderTCViewModel/App.config)") ;;
   esac
   up "${urls[0]}" && continue
   mono "stubs/$name/bin/Debug/net48/$name.exe" "${urls[@]}" </dev/null >"stubs/$name/bin/$name.log" 2>&1 &
