@@ -50,7 +50,7 @@ namespace GARVOZA.Tests
 
             Assert.Null(BaseDeviceService.GetDeviceInfo(1));
             Assert.Throws<NullReferenceException>(() => BaseDeviceService.GetDeviceKindIdx(1));
-            Assert.Throws<NullReferenceException>(() => BaseDeviceService.GetSendOutDetect(1));
+            Assert.Equal("", BaseDeviceService.GetSendOutDetect(1));
         }
 
         [Fact]
@@ -95,6 +95,7 @@ namespace GARVOZA.Tests
             Assert.Equal(5, Convert.ToInt32(row["FEndLayer"]));
             Assert.True(mts.CreateMove("T1", "1", "01-04-05", "12002", "P2", 3, out r), r);
             Assert.Equal("01-04-05", Task("P2")["FSTARTCELL"].ToString());
+            Assert.Equal(3, Convert.ToInt32(Task("P2")["FTASKLEVEL"]));
             Assert.True(mts.CreateMove("T1", 2, "1", "12001", "12002", "P3", 5, "3", true, false, out r), r);
             Assert.Equal(3, Convert.ToInt32(Task("P3")["PICKUP_TYPE"]));
 
@@ -263,6 +264,10 @@ namespace GARVOZA.Tests
             Assert.True(CGeneralFunction.GetDoubleForkMonitorInfo(101, Stacker, 1));
             TestDb.Exec("update T_Monitor_Task set F_NumParam5=11 where F_MonitorIndex=101");
             Assert.Equal(11, CGeneralFunction.GetXCoorFromMonitor(101, Stacker, 5));
+            // a put (command 3) reads the target columns, its own and its partner's
+            TestDb.Exec("update T_Monitor_Task set F_DeviceCommandIndex=3, F_NumParam4=2, F_NumParam5=F_MonitorIndex-90, F_NumParam6=5");
+            Assert.Equal(new[] { 11, 5, 2 }, new[] { CGeneralFunction.GetXCoorFromMonitor(101, Stacker, 3), CGeneralFunction.GetYCoorFromMonitor(101, Stacker, 3), CGeneralFunction.GetZCoorFromMonitor(101, Stacker, 3) });
+            Assert.Equal(new[] { 12, 5, 2 }, new[] { CGeneralFunction.GetDoubleForkX(1, 1, Stacker, 3), CGeneralFunction.GetDoubleForkY(1, 1, Stacker, 3), CGeneralFunction.GetDoubleForkZ(1, 1, Stacker, 3) });
             Assert.Equal(11, CGeneralFunction.GetBoxQuantityFromMonitor(101));
             Assert.Equal(1, CGeneralFunction.GetDoubleForkDetect(Stacker));
         }

@@ -70,9 +70,8 @@ namespace CommonClassLib
         /// <returns></returns>
         public static bool CreateMove(string TASK_NO, string CONTROL_TASK_TYPE, string START_DEVICE, string END_DEVICE, string STOCK_BARCODE, bool needback, out string sResult)
         {
-            // The needback argument is not passed on; this overload always passes true for
-            // IS_PICKUP.
-            return CreateMove(TASK_NO, CONTROL_TASK_TYPE, START_DEVICE, END_DEVICE, STOCK_BARCODE, "", 0, "", true, false, false, 1, out sResult);
+            // The needback argument is passed on as IS_PICKUP.
+            return CreateMove(TASK_NO, CONTROL_TASK_TYPE, START_DEVICE, END_DEVICE, STOCK_BARCODE, "", 0, "", needback, false, false, 1, out sResult);
         }
 
         /// <summary>
@@ -98,7 +97,7 @@ namespace CommonClassLib
 
         /// <summary>
         /// Returns true only when the task row was inserted; sResult then stays empty. TASK_LEVEL
-        /// is accepted but the row always gets level 0.
+        /// is stored as the row's FTASKLEVEL.
         /// </summary>
         public static bool CreateMove(string TASK_NO, string CONTROL_TASK_TYPE, string START_DEVICE, string END_DEVICE, string STOCK_BARCODE, string BOX_LABLE, int PICKUP_LOCATION, string PICKUP_TYPE, bool IS_PICKUP, bool IS_OUT, bool IS_LASTBOX, int TASK_LEVEL, out string sResult)
         {
@@ -215,7 +214,7 @@ namespace CommonClassLib
 
                 }
 
-                int TASK_LEVEL_ = 0;
+                int TASK_LEVEL_ = TASK_LEVEL;
 
 
                 // Assumes t_warehouse has at least one row; with none, dv[0] throws and the call

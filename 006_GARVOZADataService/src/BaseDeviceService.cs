@@ -442,10 +442,9 @@ namespace GARVOZA.DataService
         /// <returns></returns>
         public static string GetSendOutDetect(int devinx)
         {
-            // dev is null for an unknown index, so the check on the next line throws before it can
-            // return "".
+            // An unknown index (no device) returns "" like a device without the setting.
             MDevice dev = BaseDeviceService.GetDeviceInfo(devinx);
-            if (dev.SendOutDetect == null)
+            if (dev == null || dev.SendOutDetect == null)
                 return "";
             else
                 return dev.SendOutDetect;

@@ -313,17 +313,17 @@ namespace GARVOZA.DataService
         {
             DataView dv;
             // Devices that are not stackers always read F_NumParam2. A stacker reads F_NumParam2
-            // for command 4 and F_NumParam5 for command 5, and any other command falls back to
-            // F_NumParam2.
+            // for commands 2 and 4 and F_NumParam5 for commands 3 and 5, and any other command
+            // falls back to F_NumParam2.
             string nameParam = "F_NumParam2";
 
             if (CGeneralFunction.GetDeviceKindIdx(devIdx) == 1) //stacker
             {
-                if (devOrder == 4)
+                if (devOrder == 2 || devOrder == 4)
                 {
                     nameParam = "F_NumParam2";
                 }
-                else if (devOrder == 5)
+                else if (devOrder == 3 || devOrder == 5)
                 {
                     nameParam = "F_NumParam5";
                 }
@@ -387,16 +387,16 @@ namespace GARVOZA.DataService
         {
             DataView dv;
             // Uses the same column rule as GetDoubleForkX, shifted to the Y columns: F_NumParam3
-            // normally and F_NumParam6 for stacker command 5.
+            // normally and F_NumParam6 for stacker commands 3 and 5.
             string nameParam = "F_NumParam3";
 
             if (CGeneralFunction.GetDeviceKindIdx(devIdx) == 1) //stacker
             {
-                if (devOrder == 4)
+                if (devOrder == 2 || devOrder == 4)
                 {
                     nameParam = "F_NumParam3";
                 }
-                else if (devOrder == 5)
+                else if (devOrder == 3 || devOrder == 5)
                 {
                     nameParam = "F_NumParam6";
                 }
@@ -454,17 +454,17 @@ namespace GARVOZA.DataService
         {
             DataView dv;
             // Uses the same column rule for Z: F_NumParam1 normally and F_NumParam4 for stacker
-            // command 5. The partner link is resolved with a join instead of a separate lookup,
+            // commands 3 and 5. The partner link is resolved with a join instead of a separate lookup,
             // with the same two directions and -1 when nothing is found.
             string nameParam = "F_NumParam1";
 
             if (CGeneralFunction.GetDeviceKindIdx(devIdx) == 1) //stacker
             {
-                if (devOrder == 4)
+                if (devOrder == 2 || devOrder == 4)
                 {
                     nameParam = "F_NumParam1";
                 }
-                else if (devOrder == 5)
+                else if (devOrder == 3 || devOrder == 5)
                 {
                     nameParam = "F_NumParam4";
                 }
@@ -530,8 +530,8 @@ namespace GARVOZA.DataService
 
             if (CGeneralFunction.GetDeviceKindIdx(devIdx) == 1) //stacker
             {
-                // This also maps commands 2 and 3 to the first and second column sets, which the X
-                // and Y single-coordinate getters do not do.
+                // Commands 2 and 4 use the first column set, 3 and 5 the second, as in the
+                // coordinate getters.
                 if (devOrder == 4 || devOrder == 2)
                 {
                     strx = "F_NumParam2";
@@ -853,15 +853,15 @@ namespace GARVOZA.DataService
             DataView dv;
             string strParamName = "F_NumParam2";
 
-            // Only commands 4 and 5 switch columns here, while the Z getter also switches for
-            // commands 2 and 3. For stacker commands 2 and 3 the X is read from F_NumParam2.
+            // Stacker commands 2 and 4 read F_NumParam2, commands 3 and 5 F_NumParam5, as in the
+            // Y and Z getters.
             if (CGeneralFunction.GetDeviceKindIdx(devIdx) == 1) //stacker
             {
-                if (devOrder == 4)
+                if (devOrder == 2 || devOrder == 4)
                 {
                     strParamName = "F_NumParam2";
                 }
-                else if (devOrder == 5)
+                else if (devOrder == 3 || devOrder == 5)
                 {
                     strParamName = "F_NumParam5";
                 }
@@ -898,15 +898,15 @@ namespace GARVOZA.DataService
             DataView dv;
             string strParamName = "F_NumParam3";
 
-            // Only commands 4 and 5 switch columns, as in the X getter. Other commands read
-            // F_NumParam3.
+            // Stacker commands 2 and 4 read F_NumParam3, commands 3 and 5 F_NumParam6, as in the
+            // X getter. Other commands read F_NumParam3.
             if (CGeneralFunction.GetDeviceKindIdx(devIdx) == 1) //stacker
             {
-                if (devOrder == 4)
+                if (devOrder == 2 || devOrder == 4)
                 {
                     strParamName = "F_NumParam3";
                 }
-                else if (devOrder == 5)
+                else if (devOrder == 3 || devOrder == 5)
                 {
                     strParamName = "F_NumParam6";
                 }

@@ -37,8 +37,7 @@ namespace GARVOZA.DataService
         public bool CreateMove(string TASK_NO, int ManageTaskKindIndex, string CONTROL_TASK_TYPE, string START_DEVICE, string END_DEVICE, string STOCK_BARCODE,
                int PICKUP_LOCATION, string PICKUP_TYPE, bool IS_PICKUP, bool IS_LASTBOX, out string sResult)
         {
-            // Passes task level 1. The level is not written to the insert, which always stores
-            // priority 0.
+            // Passes task level 1.
             return CreateMove(TASK_NO, ManageTaskKindIndex, CONTROL_TASK_TYPE, START_DEVICE, END_DEVICE, STOCK_BARCODE, PICKUP_LOCATION, PICKUP_TYPE, IS_PICKUP, IS_LASTBOX, 1, out sResult);
         }
         /// <summary>
@@ -129,20 +128,17 @@ namespace GARVOZA.DataService
                         curStartCol = System.Convert.ToInt32(START_DEVICE.Substring(6, 2));
                     }
                 }
-                else
+                // The end cell is resolved whenever the end is a cell code, so a cell-to-cell
+                // move keeps its end position too; its lane and stack are then the end cell's.
+                if (!Microsoft.VisualBasic.Information.IsNumeric(END_DEVICE))
                 {
-                    // The end cell is resolved only when the start is numeric, so for a
-                    // cell-to-cell move the lane and stack come from the start cell alone.
-                    if (!Microsoft.VisualBasic.Information.IsNumeric(END_DEVICE))
+                    dvtmp = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + END_DEVICE?.Replace("'", "''") + "'").Tables[0].DefaultView;
+                    if (dvtmp.Count > 0)
                     {
-                        dvtmp = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + END_DEVICE?.Replace("'", "''") + "'").Tables[0].DefaultView;
-                        if (dvtmp.Count > 0)
-                        {
-                            stackPalletKind = dvtmp[0]["FLaneWay"].ToString();
-                            stackIdx = System.Convert.ToInt32(dvtmp[0]["FStack"]);
-                            curEndRow = System.Convert.ToInt32(END_DEVICE.Substring(3, 2));
-                            curEndCol = System.Convert.ToInt32(END_DEVICE.Substring(6, 2));
-                        }
+                        stackPalletKind = dvtmp[0]["FLaneWay"].ToString();
+                        stackIdx = System.Convert.ToInt32(dvtmp[0]["FStack"]);
+                        curEndRow = System.Convert.ToInt32(END_DEVICE.Substring(3, 2));
+                        curEndCol = System.Convert.ToInt32(END_DEVICE.Substring(6, 2));
                     }
                 }
                 //取任务索引
@@ -193,7 +189,7 @@ namespace GARVOZA.DataService
                         strEndName = END_DEVICE;
                     }
                 }
-                int TaskPriority = 0;//任务优先级
+                int TaskPriority = TASK_LEVEL;//任务优先级
                 dvtmp = DbHelperSQL.Query("select F_EQUIP_TYPE from t_warehouse").Tables[0].DefaultView;
                 string deviceType = "1";
                 // Reads only the first warehouse row, and throws if T_Warehouse is empty.
