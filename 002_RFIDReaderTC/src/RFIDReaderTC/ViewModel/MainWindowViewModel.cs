@@ -226,7 +226,7 @@ namespace RFIDReaderTC.ViewModel
         {
             // A missing key and a missing value both return "", so callers cannot tell an unset
             // value from an empty one.
-            var regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\RFID");
+            using var regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\RFID");
 
             if (regKey == null)
             {
@@ -252,7 +252,10 @@ namespace RFIDReaderTC.ViewModel
 
             // A string argument is stored as a string value, so numbers and flags come back as
             // text from GetSetting.
-            regKey.SetValue(key, value);
+            using (regKey)
+            {
+                regKey.SetValue(key, value);
+            }
         }
 
         /// <summary>
@@ -265,7 +268,7 @@ namespace RFIDReaderTC.ViewModel
                 // An empty list is reported as still counting, and nothing is sent.
                 if (TagInfos.Count == 0)
                 {
-                    TxtAdd($"FAIL|{DateTime.Now.ToString("HH:mm:ss.ffff")}|태그 카운트 중 입니다.");
+                    Application.Current.Dispatcher.Invoke(() => TxtAdd($"FAIL|{DateTime.Now.ToString("HH:mm:ss.ffff")}|태그 카운트 중 입니다."));
                     return;
                 }
 
@@ -274,7 +277,7 @@ namespace RFIDReaderTC.ViewModel
                 // later.
                 if (TagInfos.Count != Convert.ToInt32(ModuleTech.Param.Inventory_MaxReadCount) + 1)
                 {
-                    TxtAdd($"FAIL|{DateTime.Now.ToString("HH:mm:ss.ffff")}|업로드에 실패하였습니다. 일정시간 후 다시 시도해주세요.");
+                    Application.Current.Dispatcher.Invoke(() => TxtAdd($"FAIL|{DateTime.Now.ToString("HH:mm:ss.ffff")}|업로드에 실패하였습니다. 일정시간 후 다시 시도해주세요."));
                     return;
                 }
 
@@ -291,11 +294,11 @@ namespace RFIDReaderTC.ViewModel
                 {
                     var result = _I_RFID.RFID_Datatag_Check(tags, len);
 
-                    TxtAdd($"SUCCESS|{DateTime.Now.ToString("HH:mm:ss.ffff")}|{result}");
+                    Application.Current.Dispatcher.Invoke(() => TxtAdd($"SUCCESS|{DateTime.Now.ToString("HH:mm:ss.ffff")}|{result}"));
                 }
                 catch (Exception e)
                 {
-                    TxtAdd($"ERROR|{DateTime.Now.ToString("HH:mm:ss.ffff")}|업로드 에러: {e.Message}");
+                    Application.Current.Dispatcher.Invoke(() => TxtAdd($"ERROR|{DateTime.Now.ToString("HH:mm:ss.ffff")}|업로드 에러: {e.Message}"));
                 }
             });
         }
