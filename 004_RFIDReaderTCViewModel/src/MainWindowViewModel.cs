@@ -196,7 +196,7 @@ namespace RFIDReaderTC.ViewModel
             try
             {
                 // A throw from any SetSetting skips the remaining keys and the restart, and the
-                // exception is swallowed.
+                // operator is told the save failed.
                 SetSetting("Antenna1", Antenna1);
                 SetSetting("Antenna2", Antenna2);
                 SetSetting("Antenna3", Antenna3);
@@ -214,9 +214,9 @@ namespace RFIDReaderTC.ViewModel
                 // antenna powers and addresses.
                 App.Restart();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                HandyControl.Controls.MessageBox.Show("保存配置失败：" + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>
@@ -297,7 +297,14 @@ namespace RFIDReaderTC.ViewModel
         {
             try
             {
-                OpenReader();
+                ReaderState = OpenReader();
+                // A first connection that failed left no sensor polling, so it starts here.
+                if (ReaderState && timer == null)
+                {
+                    timer = new Timer(300);
+                    timer.Elapsed += Timer_Elapsed;
+                    timer.Start();
+                }
             }
             catch (Exception)
             {
@@ -324,7 +331,7 @@ namespace RFIDReaderTC.ViewModel
                 if (ReaderState)
                 {
                     // The sensor input is polled every 300 ms once the reader has connected. If
-                    // the connection fails, no polling starts.
+                    // the connection fails, polling starts when ButtonConnect later succeeds.
                     timer = new Timer(300);  // Set the interval to 300 ms
                     timer.Elapsed += Timer_Elapsed;  // Subscribing to the Elapsed event
                     timer.Start();
@@ -483,20 +490,21 @@ namespace RFIDReaderTC.ViewModel
                 {
                     string barcode = tag.EPCString.Replace(" ", "");
                     // A tag counts as a box tag if its EPC (spaces removed) contains twelve zeros
-                    // in a row, or if its last 12 characters use at most two distinct characters.
+                    // in a row, or if it has at least 12 characters and its last 12 use at most
+                    // two distinct characters.
                     // For example, "ABCDEF123456000000000000" matches on the zeros and is stored
                     // as "ABCDEF123456".
-                    if (barcode.Contains("000000000000") || barcode.Substring(barcode.Length - 12).Distinct().Count() <= 2) // 箱
+                    if (barcode.Contains("000000000000") || (barcode.Length >= 12 && barcode.Substring(barcode.Length - 12).Distinct().Count() <= 2)) // 箱
                     {
                         // Only the first 12 characters of a box EPC are kept, so box tags that
                         // differ only after that point count as the same box.
                         barcode = barcode.Substring(0, 12);
-                        // 先查找是否已经存在Tag等于barcode的实例
-                        TagInfo existingTagInfo = TagInfos.FirstOrDefault(t => t.Tag == barcode);
 
                         // 在UI线程更新集合
                         Application.Current.Dispatcher.Invoke(() =>
                         {
+                            // 先查找是否已经存在Tag等于barcode的实例
+                            TagInfo existingTagInfo = TagInfos.FirstOrDefault(t => t.Tag == barcode);
                             // Repeated reads of the same code add their ReadCount to one entry
                             // instead of creating a new row. Each code therefore appears once in
                             // the upload.
@@ -520,10 +528,10 @@ namespace RFIDReaderTC.ViewModel
                         // only the first 22 are stored as the goods code. Shorter tags are dropped
                         // without a message.
                         barcode = barcode.Substring(0, 22);
-                        TagInfo existingTagInfo = GoodsTagInfos.FirstOrDefault(t => t.Tag == barcode);
                         // 在UI线程更新集合
                         Application.Current.Dispatcher.Invoke(() =>
                         {
+                            TagInfo existingTagInfo = GoodsTagInfos.FirstOrDefault(t => t.Tag == barcode);
                             if (existingTagInfo != null)
                             {
                                 // 如果已经存在，则增加计数
@@ -572,7 +580,8 @@ namespace RFIDReaderTC.ViewModel
                         if (!state)
                         {
                             // Polling stops for the whole read window so the sensor cannot start a
-                            // second read. It is restarted only after the upload has been sent.
+                            // second read. It is restarted after the upload has been sent, or at
+                            // once if starting the read throws.
                             timer.Stop();
                             // 消除数量显示
                             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -592,7 +601,7 @@ namespace RFIDReaderTC.ViewModel
                             {
                                 // 查询仓库任务类型
                                 object tmpobject = dbo.GetSingle("select F_TASK_TYPE from T_WareHouse");
-                                string MaualFlag = tmpobject.ToString();
+                                string MaualFlag = tmpobject?.ToString();
                                 // The read window lasts 5 seconds. The stop, the LED refresh and
                                 // the upload all follow it on the UI thread.
                                 Thread.Sleep(5000);
@@ -617,7 +626,7 @@ namespace RFIDReaderTC.ViewModel
                 }
                 catch (Exception)
                 {
-
+                    timer.Start();
                 }
             }
            
@@ -705,8 +714,12 @@ namespace RFIDReaderTC.ViewModel
             {
                 // 显示
                 ModuleTech.Reader rd = (ModuleTech.Reader)sender;
-                // Each event replaces tagList with the latest batch rather than appending to it.
-                tagList = new List<ModuleTech.TagReadData>(tagsArgs.Tags);
+                // Each event appends its batch to tagList, under the lock ProcessTags copies and
+                // clears it with, so no earlier unprocessed batch is lost.
+                lock (lockObj)
+                {
+                    tagList.AddRange(tagsArgs.Tags);
+                }
                 if (!isProcessing)
                 {
                     StartProcessing();
@@ -797,9 +810,17 @@ namespace RFIDReaderTC.ViewModel
             strXml.Append(strXmlBoxBarCode);
             strXml.Append("</GoodsRFID>").Append("\n");
             strXml.Append("</RFIDRequest>").Append("\n");
-            // The service reply text is written to the log as it is returned, through TxtAdd.
-            String sResult = await _I_RFID.RFIDRequestWithReturnAsync(strXml.ToString());
-            TxtAdd(sResult);
+            // The service reply text is written to the log as it is returned, through TxtAdd. A
+            // failed call is written to the debug output instead.
+            try
+            {
+                String sResult = await _I_RFID.RFIDRequestWithReturnAsync(strXml.ToString());
+                TxtAdd(sResult);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine("RFIDRequestWithReturn--异常信息:" + ex.ToString());
+            }
         }
         private void TagInfos_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
