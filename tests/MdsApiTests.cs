@@ -152,10 +152,13 @@ namespace GARVOZA.Tests
             Assert.Equal("OUT2", queued["TASK_NO"]);
             Assert.Equal("Waiting", queued["TASK_STATUS"]);
             Assert.Equal("<out/>", queued["XMLIN"]);
+            Assert.True(house.START_INVENTORYTASK("1", "02", "INV3", Locs("0100"), "", out r));
+            Assert.True(house.STARTARRANGETASK("1", "02", "A4", "1", Locs("0100"), "", out r));
+            Assert.Equal(new object[] { "START_OUTTASK", "START_INVENTORYTASK", "STARTARRANGETASK" }, TestDb.Table("select METHOD_NAME from T_TASK_LIST order by TASK_ID").Rows.Cast<DataRow>().Select(row => row[0]));
 
             // stopping a queued order marks it stopped; then it is no longer found
             Stop("OUT2", "");
-            Assert.Equal("stopped", TestDb.Scalar("select TASK_STATUS from T_TASK_LIST"));
+            Assert.Equal("stopped", TestDb.Scalar("select TASK_STATUS from T_TASK_LIST where TASK_NO='OUT2'"));
             Assert.False(house.STOPTASK("OUT2", out r));
             Assert.Equal("未找到对应任务。", r);
             AssertWarehouse("IN1", "In", "RUN");
@@ -220,7 +223,7 @@ namespace GARVOZA.Tests
             TestDb.Exec("delete from T_Manage_Task");
             TestDb.Exec("insert into IO_RFID (STATION_CODE, SOURCE_CELL_CODE) values ('12004', '05-03-02')");
             Stop("INV1", Busy);
-            TestDb.Exec("delete from IO_RFID");
+            TestDb.Exec("update IO_RFID set SOURCE_CELL_CODE=''");
             Stop("INV1", "");
             AssertWarehouse("0", "", "FREE");
         }
@@ -335,9 +338,9 @@ namespace GARVOZA.Tests
             TestDb.UseAppConfig();
             Assert.Equal("http://127.0.0.1:8090/WmsService.asmx?wsdl", StringUtil.GetConfig("PlatformUrl"));
             Assert.Throws<InvalidOperationException>(() => StringUtil.GetConfig("NoSuchKey"));
-            File.WriteAllText("MdsApiTests.config", "<configuration><appSettings><add key=\"DarkCasketSize\" value=\"1\" /><add key=\"DarkCasketSum\" value=\"2\" /><add key=\"HostName\" value=\"h\" /></appSettings></configuration>");
+            File.WriteAllText("MdsApiTests.config", "<configuration><appSettings><add key=\"DarkCasket\" value=\"0\" /><add key=\"DarkCasketSize\" value=\"1\" /><add key=\"DarkCasketSum\" value=\"2\" /><add key=\"HostName\" value=\"h\" /></appSettings></configuration>");
             Assert.True(StringUtil.SetConfig("MdsApiTests.config", "DarkCasket", "9", out r), r);
-            Assert.Equal(2, File.ReadAllText("MdsApiTests.config").Split(new[] { "value=\"9\"" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(1, File.ReadAllText("MdsApiTests.config").Split(new[] { "value=\"9\"" }, StringSplitOptions.None).Length - 1);
             Assert.False(StringUtil.SetConfig("NoSuchFile.config", "HostName", "x", out r));
             Assert.NotEmpty(r);
 
@@ -359,6 +362,7 @@ namespace GARVOZA.Tests
             Assert.Equal("84", StringUtil.DataTableToList<PlatformBase.LANE>(dt, new Hashtable())[1].FREE_LOC_NUM);
             Assert.Equal("2", StringUtil.DataTableToList<PlatformBase.LANE>(dt, new Hashtable { { "FREE_LOC_NUM", "LANE_NO" } })[1].FREE_LOC_NUM);
             Assert.Empty(StringUtil.ListToDataTable(new List<PlatformBase.LANE>()).Columns);
+            Assert.Equal(typeof(int), StringUtil.ListToDataTable(new List<Tuple<int?>> { Tuple.Create((int?)5) }).Columns[0].DataType);
 
             Assert.True(new StringUtil().Invoke("GARVOZA.MdsAPI.HouseBase", "PACKTASK", new List<object> { "T9", "BOX9" }, out r), r);
             Assert.Equal("T9", Tasks().Rows[0]["FMANAGEID"]);

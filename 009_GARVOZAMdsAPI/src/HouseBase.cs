@@ -202,7 +202,7 @@ namespace GARVOZA.MdsAPI
                 }
                 else
                 {
-                    DbHelperSQL.ExecuteSql("insert into T_TASK_LIST (TASK_NO,METHOD_NAME,XMLIN,TASK_STATUS,TASK_START_TIME) values ('" + SqlText(TASK_NO) + "','START_INTASK','" + SqlText(xmlin) + "','Waiting',getdate())");
+                    DbHelperSQL.ExecuteSql("insert into T_TASK_LIST (TASK_NO,METHOD_NAME,XMLIN,TASK_STATUS,TASK_START_TIME) values ('" + SqlText(TASK_NO) + "','START_OUTTASK','" + SqlText(xmlin) + "','Waiting',getdate())");
                     sResult = "有正在执行中的任务。任务号：" + ds.Tables[0].Rows[0]["F_TASK_NO"]?.ToString() + ",任务类型：" + ds.Tables[0].Rows[0]["F_TASK_TYPE"]?.ToString();
                     return true;
                 }
@@ -379,7 +379,7 @@ namespace GARVOZA.MdsAPI
                 }
                 else
                 {
-                    DbHelperSQL.ExecuteSql("insert into T_TASK_LIST (TASK_NO,METHOD_NAME,XMLIN,TASK_STATUS,TASK_START_TIME) values ('" + SqlText(TASK_NO) + "','START_INTASK','" + SqlText(xmlin) + "','Waiting',getdate())");
+                    DbHelperSQL.ExecuteSql("insert into T_TASK_LIST (TASK_NO,METHOD_NAME,XMLIN,TASK_STATUS,TASK_START_TIME) values ('" + SqlText(TASK_NO) + "','START_INVENTORYTASK','" + SqlText(xmlin) + "','Waiting',getdate())");
                     sResult = "有正在执行中的任务。任务号：" + ds.Tables[0].Rows[0]["F_TASK_NO"]?.ToString() + ",任务类型：" + ds.Tables[0].Rows[0]["F_TASK_TYPE"]?.ToString();
                     return true;
                 }
@@ -516,7 +516,7 @@ namespace GARVOZA.MdsAPI
                 }
                 else
                 {
-                    DbHelperSQL.ExecuteSql("insert into T_TASK_LIST (TASK_NO,METHOD_NAME,XMLIN,TASK_STATUS,TASK_START_TIME) values ('" + SqlText(TASK_NO) + "','START_INTASK','" + SqlText(xmlin) + "','Waiting',getdate())");
+                    DbHelperSQL.ExecuteSql("insert into T_TASK_LIST (TASK_NO,METHOD_NAME,XMLIN,TASK_STATUS,TASK_START_TIME) values ('" + SqlText(TASK_NO) + "','STARTARRANGETASK','" + SqlText(xmlin) + "','Waiting',getdate())");
                     sResult = "有正在执行中的任务。任务号：" + ds.Tables[0].Rows[0]["F_TASK_NO"]?.ToString() + ",任务类型：" + ds.Tables[0].Rows[0]["F_TASK_TYPE"]?.ToString();
                     return true;
                 }
@@ -548,7 +548,7 @@ namespace GARVOZA.MdsAPI
             // A task number other than the running order refers to a queued entry.
             if (TASK_NO != dv[0]["F_TASK_NO"].ToString())
             {
-                DataView dv2 = DbHelperSQL.Query("select * from t_task_list where TASK_STATUS in ('Waiting','Runnning') and task_no='" + SqlText(TASK_NO) + "'").Tables[0].DefaultView;
+                DataView dv2 = DbHelperSQL.Query("select * from t_task_list where TASK_STATUS in ('Waiting','Running') and task_no='" + SqlText(TASK_NO) + "'").Tables[0].DefaultView;
                 if (dv2.Count > 0)
                 {
                     DbHelperSQL.ExecuteSql("update t_task_list set TASK_STATUS='stopped' where task_id=" + dv2[0]["task_id"]?.ToString());
@@ -653,7 +653,7 @@ namespace GARVOZA.MdsAPI
                     DataTable dt1 = DbHelperSQL.Query("select * from t_manage_task where fmanageid='" + SqlText(TASK_NO) + "'").Tables[0];
                     if (dt1.Rows.Count == 0)
                     {
-                        DataView dv3 = DbHelperSQL.Query("select SOURCE_CELL_CODE from IO_RFID where STATION_CODE='12004' and (not SOURCE_CELL_CODE='' or SOURCE_CELL_CODE is not null)").Tables[0].DefaultView;
+                        DataView dv3 = DbHelperSQL.Query("select SOURCE_CELL_CODE from IO_RFID where STATION_CODE='12004' and (not SOURCE_CELL_CODE='' and SOURCE_CELL_CODE is not null)").Tables[0].DefaultView;
                         if (dv3.Count == 0)
                         {
                             DbHelperSQL.ExecuteSql("update T_Warehouse set F_TASK_NO='0',f_TASK_TYPE='',f_task_status='FREE',F_IO_WH_SORT_CODE=''");

@@ -342,10 +342,10 @@ namespace GARVOZA.MdsAPI.Common
         /// <returns></returns>
         public static string GetIpAddr()
         {
-            // Takes the first address DNS resolves for the machine name. That can be IPv6 or
-            // loopback depending on the order the resolver returns, and resolution failures throw
-            // instead of returning a value.
-            return Dns.GetHostAddresses(Environment.MachineName)[0].ToString();
+            // Takes the first IPv4 address DNS resolves for the machine name that is not loopback,
+            // else the first address. Resolution failures throw instead of returning a value.
+            IPAddress[] addresses = Dns.GetHostAddresses(Environment.MachineName);
+            return (Array.Find(addresses, a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && !IPAddress.IsLoopback(a)) ?? addresses[0]).ToString();
         }
         /// <summary>
         /// 获得计算机名称
@@ -498,10 +498,9 @@ namespace GARVOZA.MdsAPI.Common
                         System.Xml.XmlElement xElem1 = xNode as System.Xml.XmlElement;
                         if (xElem1 == null)
                             continue;
-                        // This is a substring match, so every key that contains sKey is set, not
-                        // only an exact match. A key "a" also changes "ab". When nothing matches,
-                        // the file is still saved and true is returned.
-                        if (!(xElem1.GetAttribute("key").IndexOf(sKey) == -1))
+                        // Only the key equal to sKey is set. When nothing matches, the file is
+                        // still saved and true is returned.
+                        if (xElem1.GetAttribute("key") == sKey)
                         {
                             xElem1.SetAttribute("value", sValue);
 
@@ -608,9 +607,9 @@ namespace GARVOZA.MdsAPI.Common
                 // those same properties, or GetValue throws.
                 foreach (System.Reflection.PropertyInfo pi in propertys)
                 {
-                    // Nullable property types cannot be a DataColumn type, and Columns.Add throws
-                    // for them.
-                    result.Columns.Add(pi.Name, pi.PropertyType);
+                    // A nullable property type becomes a column of its underlying type, since
+                    // DataColumn takes no Nullable type.
+                    result.Columns.Add(pi.Name, Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType);
                 }
 
                 // Rows follow list order. An empty list gives a table with no columns.

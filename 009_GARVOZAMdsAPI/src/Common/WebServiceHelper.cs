@@ -40,6 +40,8 @@ namespace GARVOZA.MdsAPI.Common
 
                 Stream stream = wc.OpenRead(sUrl);
                 ServiceDescription sd = ServiceDescription.Read(stream);
+                stream.Close();
+                wc.Dispose();
                 ServiceDescriptionImporter sdi = new ServiceDescriptionImporter();
                 // Passing empty strings leaves the description's own settings in place.
                 sdi.AddServiceDescription(sd, "", "");

@@ -30,8 +30,8 @@ namespace GARVOZA.MdsAPI.WMS
             {
                 // 构造入参
                 _inPara.WH_ID = GetWarehouseIndex();
-                // Always filled with a tick number, even for exceptions with no task.
-                _inPara.OPER_NO = GetOperNo();
+                // A device exception has no task, so the operation number stays empty.
+                _inPara.OPER_NO = string.Empty;
                 _inPara.DEVICE_NO = DEVICE_NO;
                 _inPara.DEVICE_NAME = DEVICE_NAME;
                 _inPara.EXCEPTION_MSG = EXCEPTION_MSG;
