@@ -83,7 +83,7 @@ namespace GARVOZA.Tests
         }
 
         [Fact]
-        public void TaskStatus_FailedUploadIsCountedAndRepeatsAreAnsweredAlone()
+        public void TaskStatus_FailedUploadIsCountedAndItsRetryProcessed()
         {
             AgvCall.Warehouse("RUN", "In");
             AgvCall.Task("HR2", "1", "bad-cell");
@@ -92,7 +92,8 @@ namespace GARVOZA.Tests
             Assert.Equal(1, AgvCall.Monitors(5));
             TestDb.Exec("update T_Manage_Task set FENDCELL='05-03-02'");
             Assert.Equal("0", Report("tote_unload", "HR2", "bad-cell"));
-            Assert.Equal(1, AgvCall.Monitors(5));
+            Assert.Equal(0, AgvCall.Monitors(5));
+            Assert.Equal(0, AgvCall.ManageTasks());
         }
 
         [Fact]
@@ -100,7 +101,7 @@ namespace GARVOZA.Tests
         {
             AgvCall.Task("HR3", "2", "05-03-03");
             Assert.Equal("0", Report("tote_load", "HR3", "05-03-03"));
-            Assert.Equal("", Report("tote_load", "HR4", "05-03-03"));
+            Assert.Equal("1", Report("tote_load", "HR4", "05-03-03"));
             Assert.Equal("0", Report("tote_unload", "HR3", "05-03-03"));
             Assert.Equal("", TestDb.Scalar("select FPALLETBARCODE from ST_CELL"));
             Assert.Equal(1, AgvCall.ManageTasks());
@@ -123,6 +124,11 @@ namespace GARVOZA.Tests
             Assert.Equal("0", Report("tote_unload", "HR5", "05-03-04"));
             Assert.Equal(0, AgvCall.ManageTasks());
             Assert.Equal("HR5", TestDb.Scalar("select FPALLETBARCODE from ST_CELL"));
+            // a failed upload keeps the task for the AGV's retry; a box without a task is answered
+            AgvCall.Task("HR7", "1", "bad-cell");
+            Assert.Equal("1", Report("tote_unload", "HR7", "bad-cell"));
+            Assert.Equal(1, AgvCall.ManageTasks());
+            Assert.Equal("0", Report("tote_load", "HR8", "12004"));
         }
 
         [Fact]

@@ -56,6 +56,16 @@ namespace GARVOZA.HaiRouAPI
                                 string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
                                 return responseStr;
                             }
+                            else
+                            {
+                                containercode = "";
+                                result.code = "1";
+                                result.msg = "false";
+                                result.data = "";
+
+                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
+                                return responseStr;
+                            }
                         }
                         else
                         {
@@ -134,6 +144,7 @@ namespace GARVOZA.HaiRouAPI
 
                             else
                             {
+                                containercode = "";
                                 result.code = "1";
                                 result.msg = "false";
                                 result.data = "";
@@ -179,6 +190,7 @@ namespace GARVOZA.HaiRouAPI
                         else
                         {
                             ErrorCountAdd(11001);
+                            containercode = "";
                             result.code = "1";
                             result.msg = "false";
                             result.data = "";
@@ -210,7 +222,7 @@ namespace GARVOZA.HaiRouAPI
             else
             {
                 DataView mView = DbHelperSQL.Query("select * from T_Manage_task where FPALLETBARCODE='" + SqlValue(t.containerCode) + "'").Tables[0].DefaultView;
-                if (t.eventType.Equals("tote_load"))//开始取货
+                if (mView.Count > 0 && t.eventType.Equals("tote_load"))//开始取货
                 {
                     if (mView[0]["FCONTROLTASKTYPE"].ToString() == "2")
                     {
@@ -223,7 +235,7 @@ namespace GARVOZA.HaiRouAPI
                     }
 
                 }
-                else if (t.eventType.Equals("tote_unload"))//放货到达
+                else if (mView.Count > 0 && t.eventType.Equals("tote_unload"))//放货到达
                 {
                     if (mView[0]["FCONTROLTASKTYPE"].ToString() == "1")//清空出库
                     {
@@ -235,12 +247,10 @@ namespace GARVOZA.HaiRouAPI
                         if (res)
                         {
                             loc_no = mView[0]["FENDCELL"].ToString();
+                            DbHelperSQL.ExecuteSql("delete t_monitor_task where F_TxtParam='" + SqlValue(t.containerCode) + "' and F_DeviceCommandIndex=5");
+                            DbHelperSQL.ExecuteSql("update st_cell set FCELLSTATUS=1,FPALLETBARCODE='" + SqlValue(t.containerCode) + "' where FCELLCODE='" + SqlValue(t.locationCode) + "'");
+                            DbHelperSQL.ExecuteSql("delete t_manage_task where FPALLETBARCODE='" + SqlValue(t.containerCode) + "'");
                         }
-
-                           
-                        DbHelperSQL.ExecuteSql("delete t_monitor_task where F_TxtParam='" + SqlValue(t.containerCode) + "' and F_DeviceCommandIndex=5");
-                        DbHelperSQL.ExecuteSql("update st_cell set FCELLSTATUS=1,FPALLETBARCODE='" + SqlValue(t.containerCode) + "' where FCELLCODE='" + SqlValue(t.locationCode) + "'");
-                        DbHelperSQL.ExecuteSql("delete t_manage_task where FPALLETBARCODE='" + SqlValue(t.containerCode) + "'");
                     }
                     else
                     {
@@ -249,8 +259,8 @@ namespace GARVOZA.HaiRouAPI
                     }
 
                 }
-                result.code = "0";
-                result.msg = "success";
+                result.code = res ? "0" : "1";
+                result.msg = res ? "success" : "false";
                 result.data = "";
 
                 string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);

@@ -74,9 +74,9 @@ namespace GARVOZA.HaiRouAPI
                     Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Console.WriteLine("在处理请求时发生错误:" + ex);
             }
         }
         /// <summary>
@@ -133,11 +133,11 @@ namespace GARVOZA.HaiRouAPI
             }
             catch (Exception ex)
             {
-                response.StatusDescription = "404";
-                response.StatusCode = 404;
+                response.StatusDescription = "500";
+                response.StatusCode = 500;
 
                 Console.WriteLine("在接收数据时发生错误:" + ex);
-                return "在接收数据时发生错误:" + ex;
+                return "在接收数据时发生错误:" + ex.Message;
 
             }
         }
@@ -164,8 +164,9 @@ namespace GARVOZA.HaiRouAPI
 
                 return Quest;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", string.Format("WCS调用AGV   名称{0}    失败:{1}\n", interfacename, ex.Message));
             }
             return "";
         }

@@ -25,7 +25,8 @@ namespace GARVOZA.NorraLia
             }
             catch (Exception e)
             {
-                Console.WriteLine();
+                Console.WriteLine("监听启动失败:" + e.Message);
+                throw;
             }
             httpobj.BeginGetContext(Result, null);
         }
@@ -128,10 +129,10 @@ namespace GARVOZA.NorraLia
             }
             catch (Exception ex)
             {
-                response.StatusDescription = "404";
-                response.StatusCode = 404;
+                response.StatusDescription = "500";
+                response.StatusCode = 500;
                 Console.WriteLine("在接收数据时发生错误:" + ex.ToString());
-                return "在接收数据时发生错误:" + ex.ToString();
+                return "在接收数据时发生错误:" + ex.Message;
             } 
        }
         public static string sendJsonToService(string url, string jsonmodel,string interfacename)
