@@ -566,13 +566,13 @@ namespace GARVOZA.OPCClient
                 else
                     ItemValues[1] = "0";
                 // The loop reads TobaccoCode characters 0 to 12. A code shorter than 13 characters
-                // makes Substring throw, and the method returns false with nothing written.
+                // (12 at most is documented) is padded with NUL, so its unused bytes are sent as 0.
                 // Characters after the 13th are ignored. Strings.Asc gives each character's code,
                 // so "A" is sent as 65.
                 for (int i = 2; !(i > 14); i++)
                 {
                     ItemNames[i] = "DB1,byte" + (DBW1Address + i).ToString();
-                    ItemValues[i] = Strings.Asc(TobaccoCode.Substring(i - 2, 1)).ToString();
+                    ItemValues[i] = Strings.Asc(TobaccoCode.PadRight(13, '\0').Substring(i - 2, 1)).ToString();
                 }
                 ItemNames[15] = "DB1,byte" + (DBW1Address + 15).ToString();
                 // Count is sent into a single byte item, so the value must fit the PLC's byte
