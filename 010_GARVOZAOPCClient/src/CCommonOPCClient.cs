@@ -173,6 +173,9 @@ namespace GARVOZA.OPCClient
         {
             try
             {
+                // A reconnect first releases the old connection with its groups and their change
+                // handlers, so no earlier group keeps reporting.
+                if (m_server != null && m_server.IsConnected) m_server.Disconnect();
                 // If discovery fails, servers keeps its old value or stays null. A null list
                 // throws in the loop below, and the catch then reports the failure.
                 GetOpcServers(hostname);

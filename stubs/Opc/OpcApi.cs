@@ -27,7 +27,9 @@ namespace Opc
         protected bool _connected;
         public Server(string name) { _name = name; }
         public string Name { get { return _name; } }
+        public bool IsConnected { get { return _connected; } }
         public void Connect() { _connected = true; }
+        public virtual void Disconnect() { _connected = false; }
     }
 
     /// <summary>The outcome for one item of a write or a removal.</summary>
@@ -83,15 +85,25 @@ namespace Opc.Da
         public string Locale;
     }
 
-    /// <summary>An OPC DA server on the simulated PLC.</summary>
+    /// <summary>An OPC DA server on the simulated PLC; disconnecting releases the subscriptions it made.</summary>
     public class Server : Opc.Server
     {
+        private readonly List<Subscription> _subscriptions = new List<Subscription>();
         public Server(string name) : base(name) { }
 
         public Subscription CreateSubscription(SubscriptionState state)
         {
             if (!_connected) throw new InvalidOperationException("Server " + Name + " is not connected.");
-            return new Subscription(state);
+            var subscription = new Subscription(state);
+            _subscriptions.Add(subscription);
+            return subscription;
+        }
+
+        public override void Disconnect()
+        {
+            foreach (Subscription subscription in _subscriptions) subscription.Dispose();
+            _subscriptions.Clear();
+            base.Disconnect();
         }
     }
 
