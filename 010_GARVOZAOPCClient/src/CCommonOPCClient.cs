@@ -57,11 +57,11 @@ namespace GARVOZA.OPCClient
             {
                 foreach (var item in values)
                 {
-                    if (item.ClientHandle != null)
+                    if (item.ClientHandle != null && item.Quality != Quality.Bad)
                     {
                         // Every value is copied over the same _plcStates array, so with several
-                        // items the last one wins. Each value must hold at least Dbw2Getlength
-                        // elements, or Array.Copy throws.
+                        // items the last one wins; a Bad-quality value is skipped. Each value must
+                        // hold at least Dbw2Getlength elements, or Array.Copy throws.
                         Array.Copy((Array)item.Value, _plcStates, _plcStates.GetLength(0));
                         StringBuilder message = new StringBuilder();
                         foreach (var s in _plcStates)
@@ -196,9 +196,9 @@ namespace GARVOZA.OPCClient
                     m_server.Connect();
                     _IfConnectOPCServer = true;
                     // The fixed read, write and temp groups are made on every successful connect,
-                    // so a reconnect builds them again.
+                    // so a reconnect builds them again. If they cannot be made, the connect fails.
                     CreateItemGroup();
-                    return true;
+                    return _IfConnectOPCServer;
                 }
                 else
                 {
@@ -418,6 +418,7 @@ namespace GARVOZA.OPCClient
         }
         public static List<string> SyncReadAllItems(string[] itemnames)
         {
+            Opc.Da.Subscription _subscription = null;
             try
             {
                 if (!_IfConnectOPCServer)
@@ -425,8 +426,8 @@ namespace GARVOZA.OPCClient
                     if (!ConnectOPCServer(_hostname, _progID)) return null;
                 }
                 // Makes a throwaway group with a GUID name for a single read, and disposes it
-                // after the read.
-                Opc.Da.Subscription _subscription = CreateItemGroup(_PLCconnectionID, Guid.NewGuid().ToString(), itemnames);
+                // after the read, or when the read fails.
+                _subscription = CreateItemGroup(_PLCconnectionID, Guid.NewGuid().ToString(), itemnames);
                 List<string> result_list = new List<string>();
                 Opc.Da.ItemValueResult[] itemvalueresult = _subscription.Read(_subscription.Items);
                 foreach (Opc.Da.ItemValueResult item in itemvalueresult)
@@ -440,14 +441,15 @@ namespace GARVOZA.OPCClient
             }
             catch (Exception ex)
             {
+                _subscription?.Dispose();
                 _IfConnectOPCServer = false;
                 _opcError = "同步读数据时：" + ex.Message;
                 return null;
             }
         }
         /// <summary>
-        /// The group is made and read outside the try, so an exception thrown by Read reaches the
-        /// caller instead of being caught below.
+        /// The group is made outside the try; an exception thrown by Read is caught below, which
+        /// disposes the group and returns null.
         /// </summary>
         public static string SyncReadItemValue(string itemname)
         {
@@ -455,9 +457,9 @@ namespace GARVOZA.OPCClient
             Opc.Da.Subscription _subscription = CreateItemGroup(_PLCconnectionID, Guid.NewGuid().ToString(), itemnames);
             string result = "";
             if (_subscription == null) return null;
-            Opc.Da.ItemValueResult[] itemvalueresult = _subscription.Read(_subscription.Items);
             try
             {
+                Opc.Da.ItemValueResult[] itemvalueresult = _subscription.Read(_subscription.Items);
                 if (!_IfConnectOPCServer)
                 {
                     if (!ConnectOPCServer(_hostname, _progID)) return null;
@@ -475,6 +477,7 @@ namespace GARVOZA.OPCClient
             }
             catch (Exception ex)
             {
+                _subscription.Dispose();
                 _IfConnectOPCServer = false;
                 _opcError = "同步读数据时：" + ex.Message;
                 return null;
