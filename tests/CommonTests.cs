@@ -42,6 +42,7 @@ namespace GARVOZA.Tests
             string code = BarcodeUtils.ConvertImageToCode(bmp);
             Assert.Equal("8000" + Environment.NewLine + "0040" + Environment.NewLine, code);
             Assert.Equal("~DGLOGO.GRF,4,2," + code, BarcodeUtils.CreateBmpZLP(bmp, code, "LOGO"));
+            Assert.Equal("FF" + Environment.NewLine, BarcodeUtils.ConvertImageToCode(new Bitmap(8, 1)));
 
             using (var font = new Font(FontFamily.GenericSansSerif, 12))
             {
@@ -131,9 +132,20 @@ namespace GARVOZA.Tests
         [Fact]
         public void CommLog_ReadsADayFileAndNeatenKeepsTheNewest()
         {
-            File.WriteAllText("2026-01-01.log", "line");
-            Assert.Equal("line", CCarryConvert.ReadCommLog("2026-01-01"));
-            Assert.Throws<FileNotFoundException>(() => CCarryConvert.ReadCommLog("1999-01-01"));
+            // the day's numbered files in DarkCasket beside the program, whatever the working folder
+            string day = Path.Combine("DarkCasket", "2026-01-01");
+            Directory.CreateDirectory("DarkCasket");
+            File.WriteAllText(day + "01.log", "one ");
+            File.WriteAllText(day + "02.log", "two");
+            File.Delete(day + "03.log");
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetTempPath();
+            try
+            {
+                Assert.Equal("one two", CCarryConvert.ReadCommLog("2026-01-01"));
+                Assert.Throws<FileNotFoundException>(() => CCarryConvert.ReadCommLog("1999-01-01"));
+            }
+            finally { Environment.CurrentDirectory = cwd; }
 
             string dir = "LoginDarkCasket";
             if (Directory.Exists(dir)) Directory.Delete(dir, true);

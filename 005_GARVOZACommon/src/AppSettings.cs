@@ -25,9 +25,8 @@ namespace GARVOZA.Common
                 doc.Load(AppConfig());
                 XmlNode appSettings = doc.SelectSingleNode("//appSettings");
                 // The key is put into the XPath text unescaped, so a key with a single quote makes
-                // the expression invalid; the search is from the document root, not only under
-                // appSettings.
-                XmlElement node = (XmlElement)appSettings.SelectSingleNode("//add[@key='" + appKey + "']");
+                // the expression invalid; only the add elements of appSettings are searched.
+                XmlElement node = (XmlElement)appSettings.SelectSingleNode("add[@key='" + appKey + "']");
                 return (node == null) ? "" : node.GetAttribute("value");
             }
             catch (Exception ex)
@@ -47,9 +46,9 @@ namespace GARVOZA.Common
                 XmlDocument doc = new XmlDocument();
                 doc.Load(AppConfig());
                 XmlNode appSettings = doc.SelectSingleNode("//appSettings");
-                // Same root-wide lookup as GetValue; when no match is found, a new add element is
+                // Same appSettings lookup as GetValue; when no match is found, a new add element is
                 // appended under the first appSettings node.
-                XmlElement node = (XmlElement)appSettings.SelectSingleNode("//add[@key='" + AppKey + "']");
+                XmlElement node = (XmlElement)appSettings.SelectSingleNode("add[@key='" + AppKey + "']");
                 if (node != null)
                 {
                     node.SetAttribute("value", AppValue);

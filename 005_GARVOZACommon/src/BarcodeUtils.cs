@@ -67,6 +67,7 @@ namespace GARVOZA.Common
                 Color.Black, Color.Black, 1.2f, true);
             g.Clear(Color.White);
             g.DrawString(data, f, brush, 1, 1);
+            g.Dispose(); brush.Dispose(); textBox.Dispose();
             return oldBmp;
         }
 
@@ -89,6 +90,7 @@ namespace GARVOZA.Common
             Bitmap bmps = new Bitmap(300, oldBmp.Height);//创建图片大小 按需修改
             Graphics graphics = Graphics.FromImage(bmps);
             graphics.DrawImage(oldBmp, new Rectangle(0, 0, 300, oldBmp.Height), new Rectangle(0, 0, oldBmp.Width, oldBmp.Height), GraphicsUnit.Pixel);
+            g.Dispose(); graphics.Dispose(); brush.Dispose(); textBox.Dispose(); oldBmp.Dispose();
             return bmps;
         }
 
@@ -132,9 +134,10 @@ namespace GARVOZA.Common
                     // its RGB hex sets a 1 bit.
                     n *= 2;
                     p = img.GetPixel(x, y).ToArgb();
-                    string red = p.ToString("X");
-                    // Only the low six hex digits are compared, so alpha is ignored; the
-                    // comparison is ordinal on the text, not numeric per channel.
+                    string red = p.ToString("X6");
+                    // Only the low six hex digits are compared, so alpha is ignored (a transparent
+                    // pixel has at least six digits too); the comparison is ordinal on the text,
+                    // not numeric per channel.
                     if (red.Substring(red.Length - 6, 6).CompareTo("BBBBBB") < 0)
                     {
                         n++;

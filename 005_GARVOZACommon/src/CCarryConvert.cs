@@ -142,20 +142,19 @@ namespace GARVOZA.Common
 
         public static string ReadCommLog(string mydate)
         {
-            // The base folder comes from the assembly's display name treated as a path, so the
-            // result depends on the current directory.
-            string myPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().GetName().ToString());
+            // The day's log is read where WriteCommLog writes it: the DarkCasket folder beside this
+            // assembly, as the date (yyyy-MM-dd) plus 01, 02 … in turn.
+            mydate = Convert.ToDateTime(mydate).ToString("yyyy-MM-dd");
+            string myPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
             myPath = Path.GetDirectoryName(myPath);
-            myPath = Path.Combine(myPath, mydate + ".log");
-            // A missing file throws FileNotFoundException.
-            StreamReader sr = new StreamReader(myPath);
-            if (sr.EndOfStream == false)
+            myPath = Path.Combine(myPath, "DarkCasket", mydate);
+            // A missing first file throws FileNotFoundException.
+            using (StreamReader sr = new StreamReader(myPath + "01.log"))
             {
-                return sr.ReadToEnd();
-            }
-            else
-            {
-                return "";
+                string text = sr.ReadToEnd();
+                for (int i = 2; File.Exists(myPath + i.ToString("00") + ".log"); i++)
+                    text += File.ReadAllText(myPath + i.ToString("00") + ".log");
+                return text;
             }
         }
 
@@ -173,7 +172,7 @@ namespace GARVOZA.Common
                 // The date is normalised to yyyy-MM-dd so file names sort in date order; text that
                 // cannot be parsed goes to the catch and the method returns false.
                 mydate = Convert.ToDateTime(mydate).ToString("yyyy-MM-dd");
-                string myPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().GetName().ToString());
+                string myPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 myPath = Path.GetDirectoryName(myPath);
                 myPath = Path.Combine(myPath, "DarkCasket");
                 if (!Directory.Exists(myPath))
@@ -280,7 +279,7 @@ namespace GARVOZA.Common
             try
             {
                 mydate = Convert.ToDateTime(mydate).ToString("yyyy-MM-dd");
-                string myPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().GetName().ToString());
+                string myPath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 myPath = Path.GetDirectoryName(myPath);
                 // The folder name is the prefix joined to "DarkCasket", for example "AGV" gives
                 // "AGVDarkCasket".
@@ -516,7 +515,7 @@ namespace GARVOZA.Common
                 string[] foldername = { "DarkCasket", "ReceiveAGVDarkCasket", "LoginDarkCasket" };
                 for (int i = foldername.GetLowerBound(0); i <= foldername.GetUpperBound(0); i++)
                 {
-                    string mypath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().GetName().ToString());
+                    string mypath = Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
                     mypath = Path.GetDirectoryName(mypath);
                     mypath = Path.Combine(mypath, foldername[i]);
                     if (!Directory.Exists(mypath))
