@@ -74,9 +74,9 @@ namespace GARVOZA.HaiRouAPI
                     Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Console.WriteLine("在处理请求时发生错误:" + ex);
+
             }
         }
         /// <summary>
