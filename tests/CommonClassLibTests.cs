@@ -33,6 +33,7 @@ namespace GARVOZA.Tests
             Assert.Equal(2, Convert.ToInt32(row["FEndCol"]));
             Assert.Equal(3, Convert.ToInt32(row["FEndLayer"]));
             Assert.Equal(0, Convert.ToInt32(row["IS_PICKUP"]));
+            Assert.Equal(1, Convert.ToInt32(row["FTASKLEVEL"]));
         }
 
         [Fact]
