@@ -143,21 +143,18 @@ namespace CommonClassLib
                         ISLAYERBEGIN = Convert.ToInt32(START_DEVICE.Substring(6, 2));
                     }
                 }
-                else
+                // Aisle, stack, column and layer come from the end cell whenever the end is a
+                // cell, so a cell-to-cell move keeps its end column and layer too; its aisle and
+                // stack are then the end cell's.
+                if (!Information.IsNumeric(END_DEVICE))
                 {
-                    // Aisle, stack, column and layer come from the end cell only when the start is
-                    // a numeric device; if both are cells, the start cell wins and the end column
-                    // and layer stay 0.
-                    if (!Information.IsNumeric(END_DEVICE))
+                    DataView dv11 = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + SqlEscape(END_DEVICE) + "'").Tables[0].DefaultView;
+                    if (dv11.Count > 0)
                     {
-                        DataView dv11 = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + SqlEscape(END_DEVICE) + "'").Tables[0].DefaultView;
-                        if (dv11.Count > 0)
-                        {
-                            FLANEWAY = dv11[0]["FLaneWay"].ToString();
-                            FSTACK = Convert.ToInt32(dv11[0]["FStack"]).ToString();
-                            IECOLEND = Convert.ToInt32(END_DEVICE.Substring(3, 2));
-                            IELAYEREND = Convert.ToInt32(END_DEVICE.Substring(6, 2));
-                        }
+                        FLANEWAY = dv11[0]["FLaneWay"].ToString();
+                        FSTACK = Convert.ToInt32(dv11[0]["FStack"]).ToString();
+                        IECOLEND = Convert.ToInt32(END_DEVICE.Substring(3, 2));
+                        IELAYEREND = Convert.ToInt32(END_DEVICE.Substring(6, 2));
                     }
                 }
                 // A task number is taken before the start and end cells are checked, so a failed
