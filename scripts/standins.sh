@@ -11,7 +11,7 @@ for name in "$@"; do
     WmsService) urls=("$(setting PlatformUrl)") ;;
     HaiRouRcs) urls=("$(setting HaiRouAgvUrl)/" "$(setting HaiRouRcsUrl)/") ;;
     NorraLiaRcs) urls=("$(setting NorraLiaAgvUrl)/") ;;
-    RGDWCSService) urls=("$(sed -n 's/.*endpoint address="\([^"]*\).*/\1/p' 004_RFIDReaderTCViewModel/App.config)") ;;
+    RGDWCSService) urls=("$(sed -n 's/.*endpoint address="\([^"]*\).*/\1/p' RFIDReaderTC/App.config)") ;;
   esac
   up "${urls[0]}" && continue
   mono "stubs/$name/bin/Debug/net48/$name.exe" "${urls[@]}" </dev/null >"stubs/$name/bin/$name.log" 2>&1 &
