@@ -22,5 +22,5 @@ if ! $SQL -e 'select 1' >/dev/null 2>&1; then
 fi
 if [ "${1:-}" = "--reset" ] || ! $SQL -e 'use wcs' >/dev/null 2>&1; then
   $SQL -e 'DROP DATABASE IF EXISTS wcs; CREATE DATABASE wcs'
-  $SQL wcs < 012_GARVOZADBUtility/src/schema.sql
+  $SQL wcs < GARVOZA.DBUtility/schema.sql
 fi

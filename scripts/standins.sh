@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
-# Starts the stand-ins named (WmsService, HaiRouRcs, NorraLiaRcs at 013's App.config addresses, RGDWCSService
+# Starts the stand-ins named (WmsService, HaiRouRcs, NorraLiaRcs at GARVOZA.WCS's App.config addresses, RGDWCSService
 # at the RFID station's endpoint) in the background, each only when nothing answers there yet, and prints the
 # process ids it started.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"?]*\).*/\1/p" 013_GARVOZAWCS/App.config; }
+setting() { sed -n "s/.*key=\"$1\" value=\"\([^\"?]*\).*/\1/p" GARVOZA.WCS/App.config; }
 up() { local hp=${1#http://}; hp=${hp%%/*}; (exec 3<>"/dev/tcp/${hp%:*}/${hp#*:}") 2>/dev/null; }
 for name in "$@"; do
   case $name in

@@ -6,5 +6,5 @@ bash scripts/build.sh
 bash scripts/db.sh
 STANDINS=$(bash scripts/standins.sh WmsService)
 trap '[ -z "$STANDINS" ] || kill $STANDINS' EXIT
-cd 013_GARVOZAWCS/bin/Debug/net48
+cd GARVOZA.WCS/bin/Debug/net48
 mono GARVOZA.WCS.exe
