@@ -23,10 +23,10 @@ DROP TABLE IF EXISTS T_TASK_LIST;
 DROP TABLE IF EXISTS IO_RFID;
 DROP TABLE IF EXISTS IO_VISION_DETAIL;
 
--- SQL Server's getdate(), used by the T_TASK_LIST inserts in 009 HouseBase.
+-- SQL Server's getdate(), used by the T_TASK_LIST inserts in GARVOZA.MdsAPI HouseBase.
 CREATE FUNCTION getdate() RETURNS DATETIME NOT DETERMINISTIC NO SQL RETURN NOW();
 
--- The running WMS order (one row): 001 StaticClass, 006, 008, 009 HouseBase, 011, 004.
+-- The running WMS order (one row): CommonClassLib StaticClass, GARVOZA.DataService, GARVOZA.HaiRouAPI, GARVOZA.MdsAPI HouseBase, GARVOZA.NorraLia, RFIDReaderTC.
 CREATE TABLE T_Warehouse (
     F_WarehouseIndex     VARCHAR(100) NULL DEFAULT NULL,
     F_TASK_NO            VARCHAR(100) NULL DEFAULT NULL,
@@ -112,7 +112,7 @@ CREATE TABLE ST_CELL (
     FPALLETBARCODE VARCHAR(100) NULL DEFAULT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
--- Devices: exact types for the direct casts in 006 BaseDeviceService.AddDeviceInfo.
+-- Devices: exact types for the direct casts in GARVOZA.DataService BaseDeviceService.AddDeviceInfo.
 CREATE TABLE T_Base_Device (
     F_DeviceIndex        INT           NOT NULL PRIMARY KEY,
     F_DeviceKindIndex    INT           NULL DEFAULT NULL,
@@ -151,7 +151,7 @@ CREATE TABLE T_Base_Device (
     F_ErrorCount         INT           NULL DEFAULT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
--- Device fault catalogue (006 BaseDeviceService.AddDeviceErrors).
+-- Device fault catalogue (GARVOZA.DataService BaseDeviceService.AddDeviceErrors).
 CREATE TABLE T_Base_Device_State (
     F_ErrorIndex       INT          NULL DEFAULT NULL,
     F_DeviceKindIndex  INT          NULL DEFAULT NULL,
@@ -161,7 +161,7 @@ CREATE TABLE T_Base_Device_State (
     F_ManageStatus     INT          NULL DEFAULT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
--- IO status codes (006 IOControlService, read by CGeneralFunction at class load).
+-- IO status codes (GARVOZA.DataService IOControlService, read by CGeneralFunction at class load).
 CREATE TABLE T_Base_IOControlStatus (
     F_StatusCode VARCHAR(100) NOT NULL PRIMARY KEY,
     F_StatusID   INT          NULL DEFAULT NULL,
@@ -229,14 +229,14 @@ CREATE TABLE IO_RFID (
     put_flag         BOOLEAN      NULL DEFAULT NULL
 ) DEFAULT CHARSET=utf8mb4;
 
--- Vision detail records; the code only empties this table (009 START_OUTTASK).
+-- Vision detail records; the code only empties this table (GARVOZA.MdsAPI START_OUTTASK).
 CREATE TABLE IO_VISION_DETAIL (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY
 ) DEFAULT CHARSET=utf8mb4;
 
 -- ---------------------------------------------------------------- seed rows
 
--- The warehouse, free (F_TASK_TYPE '' as STOPTASK leaves it; 011 calls ToString() on it).
+-- The warehouse, free (F_TASK_TYPE '' as STOPTASK leaves it; GARVOZA.NorraLia calls ToString() on it).
 INSERT INTO T_Warehouse (F_WarehouseIndex, F_TASK_NO, F_TASK_TYPE, F_TASK_STATUS, F_EQUIP_TYPE, F_IO_WH_SORT_CODE)
 VALUES ('1', '0', '', 'FREE', NULL, '');
 
@@ -273,25 +273,25 @@ INSERT INTO T_Base_IOControlStatus (F_StatusCode, F_StatusID, F_Remark) VALUES
 
 -- Devices the code names by number. Kind 1 = stacker (OPCClientBase's stacker order), 2 = conveyor/station,
 -- 28 = shared PLC state block (CGetDeviceState). DB1 order blocks: conveyor 8 bytes, stacker 10 bytes.
--- 11001: stacker/robot; 008 ErrorCountAdd counts failed WMS uploads in F_ErrorCount; DB1 order block at 16.
+-- 11001: stacker/robot; GARVOZA.HaiRouAPI ErrorCountAdd counts failed WMS uploads in F_ErrorCount; DB1 order block at 16.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName, F_DBW1Address, F_DBWSendLength, F_ErrorCount)
 VALUES (11001, 1, '1号堆垛机', 16, 10, 0);
--- 12001: start station of 009 PACKTASK.
+-- 12001: start station of GARVOZA.MdsAPI PACKTASK.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName) VALUES (12001, 2, '12001站台');
 -- 12002: RFID inbound station (IO_RFID STATION_CODE, the reader station's BindingDeviceID).
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName) VALUES (12002, 2, '12002入库RFID站台');
--- 12003: conveyor 1 (008 PutBoxApply); occupied flag = bit 0 of byte 0 of 65534's state block; DB1 order block at 0.
+-- 12003: conveyor 1 (GARVOZA.HaiRouAPI PutBoxApply); occupied flag = bit 0 of byte 0 of 65534's state block; DB1 order block at 0.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName, F_DBW1Address, F_DBWSendLength, F_SplitByte)
 VALUES (12003, 2, '输送线1', 0, 8, 0);
--- 12004: conveyor 2 / AGV pick-and-drop station (008, 011, PACKTASK end); bit 0 of byte 1 of 65534's block; DB1 order block at 8.
+-- 12004: conveyor 2 / AGV pick-and-drop station (GARVOZA.HaiRouAPI, GARVOZA.NorraLia, PACKTASK end); bit 0 of byte 1 of 65534's block; DB1 order block at 8.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName, F_DBW1Address, F_DBWSendLength, F_SplitByte)
 VALUES (12004, 2, '输送线2', 8, 8, 1);
--- 12032: outbound platform (009 START_OUTTASK, STOPTASK's t_base_plc_ask binding).
+-- 12032: outbound platform (GARVOZA.MdsAPI START_OUTTASK, STOPTASK's t_base_plc_ask binding).
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName) VALUES (12032, 2, '12032出库站台');
 -- 12046: outbound platform used instead of 12032 for equipment type 05.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName) VALUES (12046, 2, '12046出库站台');
 -- Station requests (F_AskKind 2) of the two outbound platforms: no barcode, no goods.
 INSERT INTO T_Base_PLC_Ask (F_BindingDevice, F_AskKind, F_Barcode, F_HAVE_GOODS) VALUES (12032, 2, '', false), (12046, 2, '', false);
--- 65534: PLC state block read by 010 CCommonOPCClient ("DB2,byte0,2"): byte 0 -> 12003, byte 1 -> 12004.
+-- 65534: PLC state block read by GARVOZA.OPCClient CCommonOPCClient ("DB2,byte0,2"): byte 0 -> 12003, byte 1 -> 12004.
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceKindIndex, F_DeviceName, F_DBW2Address, F_DBWGetLength)
 VALUES (65534, 28, 'PLC状态块', 0, 2.00);

@@ -1,6 +1,6 @@
 // Stand-in for the HaiRou AGV control system, which this machine lacks; not the real system.
 // A small HTTP service on the loopback prefixes given as arguments, answering the endpoints that
-// 008's SendDataToAgv calls with the JSON its callers read, computed from each request: it keeps
+// GARVOZA.HaiRouAPI's SendDataToAgv calls with the JSON its callers read, computed from each request: it keeps
 // the containers added, where each has arrived, and the task codes created.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,6 @@
 // Stand-in for the NorraLia AGV control system, which this machine lacks; not the real system.
 // A small HTTP service on the loopback prefixes given as arguments, answering the order endpoints
-// that 011's SendDataToAgv calls: a created order gets the next task id; append, complete and
+// that GARVOZA.NorraLia's SendDataToAgv calls: a created order gets the next task id; append, complete and
 // cancel act on an open order by its task id.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;

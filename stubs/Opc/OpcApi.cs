@@ -1,6 +1,6 @@
-// Stand-in for the OPC DA .NET API (namespaces Opc, Opc.Da, OpcCom) that 010 GARVOZA.OPCClient
+// Stand-in for the OPC DA .NET API (namespaces Opc, Opc.Da, OpcCom) that GARVOZA.OPCClient
 // calls: server discovery, connection, subscriptions with synchronous reads and writes and the
-// DataChanged event. Only the members 010 uses; the server behind it is the in-memory S7 PLC in
+// DataChanged event. Only the members GARVOZA.OPCClient uses; the server behind it is the in-memory S7 PLC in
 // S7Plc.cs, listed by discovery on this machine under the ProgID OPC.SimaticNET.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the WCS service (RGDWCSService) that the RFID station (004) calls; not the real system.
+// Stand-in for the WCS service (RGDWCSService) that the RFID station (RFIDReaderTC) calls; not the real system.
 // A WCF service over BasicHttpBinding (SOAP 1.1, namespace http://tempuri.org/) at the address given
 // as argument, with only the two operations the station calls, each answer computed from the request.
 using System;

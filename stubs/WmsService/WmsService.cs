@@ -1,4 +1,4 @@
-// Stand-in for the WMS platform web service (WmsService.asmx) that 009 GARVOZA.MdsAPI.PlatformBase
+// Stand-in for the WMS platform web service (WmsService.asmx) that GARVOZA.MdsAPI.PlatformBase
 // calls through WebServiceHelper: its WSDL and SOAP calls served on loopback with HttpListener.
 // It keeps a small in-memory store of 6 lanes of 84 locations (numbers 0001..0504, lane = (n-1)/84+1)
 // and answers each call with the DATA XML its caller parses, computed from the request's PARA XML.
@@ -49,7 +49,7 @@ namespace WmsStandIn
             });
         }
 
-        /// <summary>IO_FLAG 1 stores at LOC_NO, 2 takes out of it (009 Enum.IO_FLAG).</summary>
+        /// <summary>IO_FLAG 1 stores at LOC_NO, 2 takes out of it (GARVOZA.MdsAPI Enum.IO_FLAG).</summary>
         [WebMethod]
         public string uploadStackIODet(string sXmlIn)
         {
