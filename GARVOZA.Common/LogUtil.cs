@@ -14,7 +14,7 @@ namespace GARVOZA.Common
         /// A single lock is shared by all writers in the process, so appends from different threads
         /// never interleave; other processes are not locked out.
         /// </summary>
-        private readonly static object obje = new object();
+        private readonly static object logLock = new object();
         /// <summary>
         /// log存储路径
         /// </summary>
@@ -67,7 +67,7 @@ namespace GARVOZA.Common
             // The resulting path carries a doubled backslash between root and folder, which
             // Windows accepts as one separator.
             string dirPath = logPath + "\\\\" + dirName + "\\";
-            lock (obje)
+            lock (logLock)
             {
                 if (!Directory.Exists(dirPath))
                 {
@@ -123,7 +123,7 @@ namespace GARVOZA.Common
         {
             // Same layout as WriteLog, but the content is written without a time prefix.
             string dirPath = logPath + "\\\\" + dirName + "\\";
-            lock (obje)
+            lock (logLock)
             {
                 if (!Directory.Exists(dirPath))
                 {
@@ -180,7 +180,7 @@ namespace GARVOZA.Common
             // Same behaviour as WriteLog with an explicit mode; FileMode.Append would fail here,
             // because Seek is not allowed on streams opened for Append.
             string dirPath = logPath + "\\\\" + dirName + "\\";
-            lock (obje)
+            lock (logLock)
             {
                 if (!Directory.Exists(dirPath))
                 {
