@@ -105,12 +105,11 @@ namespace GARVOZA.Common
         public static string CreateBmpZLP(Bitmap img, string imgCode,string imgName)
         {
             //数据长度
-            string lengthA = ((img.Size.Width / 8 + (img.Size.Width % 8 == 0 ? 0 : 1)) * img.Size.Height).ToString();
+            string dataLength = ((img.Size.Width / 8 + (img.Size.Width % 8 == 0 ? 0 : 1)) * img.Size.Height).ToString();
             //图像宽度
-            string lengthB = (img.Size.Width / 8 + (img.Size.Width % 8 == 0 ? 0 : 1)).ToString();
+            string rowBytes = (img.Size.Width / 8 + (img.Size.Width % 8 == 0 ? 0 : 1)).ToString();
             //命令字符串
-            string szCommand = string.Format("~DG" + imgName + ".GRF,{0},{1},{2}", lengthA, lengthB, imgCode);
-            return szCommand;
+            return string.Format("~DG" + imgName + ".GRF,{0},{1},{2}", dataLength, rowBytes, imgCode);
         }
 
         //图像转16进制代码
@@ -134,11 +133,11 @@ namespace GARVOZA.Common
                     // its RGB hex sets a 1 bit.
                     n *= 2;
                     p = img.GetPixel(x, y).ToArgb();
-                    string red = p.ToString("X6");
+                    string argbHex = p.ToString("X6");
                     // Only the low six hex digits are compared, so alpha is ignored (a transparent
                     // pixel has at least six digits too); the comparison is ordinal on the text,
                     // not numeric per channel.
-                    if (red.Substring(red.Length - 6, 6).CompareTo("BBBBBB") < 0)
+                    if (argbHex.Substring(argbHex.Length - 6, 6).CompareTo("BBBBBB") < 0)
                     {
                         n++;
                     }
