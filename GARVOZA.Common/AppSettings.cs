@@ -12,7 +12,7 @@ namespace GARVOZA.Common
         {
             // The full executable path plus ".config" names the settings file next to the exe, for
             // example "Station.exe" gives "Station.exe.config".
-            return (Application.ExecutablePath.Substring(0, Application.ExecutablePath.Length) + ".config");
+            return (Application.ExecutablePath + ".config");
         }
         /// <summary>
         /// 读取配置文件值

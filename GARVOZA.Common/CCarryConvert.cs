@@ -136,8 +136,7 @@ namespace GARVOZA.Common
         {
             // The first byte is the high one: {0x12, 0x34} gives 0x1234 = 4660. The array needs at
             // least two elements.
-            UInt16 result = Convert.ToUInt16(_bytes[1] + _bytes[0] * 256);
-            return result; 
+            return Convert.ToUInt16(_bytes[1] + _bytes[0] * 256);
         }
 
         public static string ReadCommLog(string mydate)
