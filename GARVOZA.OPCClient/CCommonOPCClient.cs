@@ -242,18 +242,17 @@ namespace GARVOZA.OPCClient
                 state.Deadband = 0.0f;//指定认为是值更改的最小百分比（0.0f - 100.0f），在该示例中百分比依据EngineeringUnits属性。对不是Analog类型的数据点可忽略
                 state.Locale = null; //字段用于指定对Opc服务器做数据访问操作时返回给服务器的信息的语言类型
                 subscription = (Opc.Da.Subscription)m_server.CreateSubscription(state);//创建订阅，并返回自身                
-                string[] itemcolloction = itemnames;
-                Opc.Da.Item[] items = new Opc.Da.Item[itemcolloction.Length];
+                Opc.Da.Item[] items = new Opc.Da.Item[itemnames.Length];
                 for (int i = 0; i < items.Length; i++)
                 {
                     items[i] = new Opc.Da.Item();
                     items[i].ClientHandle = Guid.NewGuid().ToString();//为该Item指定元素优化
                     items[i].ItemPath = null;
-                    items[i].ItemName = itemcolloction[i].ToString();//为该Item指定名字
+                    items[i].ItemName = itemnames[i].ToString();//为该Item指定名字
                 }
                 // The per-item results are not checked, so a bad item name is only seen when it is
                 // read.
-                Opc.Da.ItemResult[] a = subscription.AddItems(items);//向组内添加标记
+                subscription.AddItems(items);//向组内添加标记
                 return subscription;
             }
             catch (Exception ex)
@@ -310,16 +309,16 @@ namespace GARVOZA.OPCClient
                 _readSubscription = (Opc.Da.Subscription)m_server.CreateSubscription(_readstate);//创建订阅，并返回自身                
                 // A single item spans the whole block, for example address 10 and length 8 give
                 // "...DB2,byte10,8".
-                string[] itemcolloction = new string[] { _PLCconnectionID + "DB2,byte" + devinfo28.Dbw2Address.ToString() + ","+ Convert.ToInt32(devinfo28.Dbw2Getlength) }; //设备相关的232报文
-                Opc.Da.Item[] items = new Opc.Da.Item[itemcolloction.Length];
+                string[] itemNames = new string[] { _PLCconnectionID + "DB2,byte" + devinfo28.Dbw2Address.ToString() + ","+ Convert.ToInt32(devinfo28.Dbw2Getlength) }; //设备相关的232报文
+                Opc.Da.Item[] items = new Opc.Da.Item[itemNames.Length];
                 for (int i = 0; i < items.Length; i++)
                 {
                     items[i] = new Opc.Da.Item();
                     items[i].ClientHandle = Guid.NewGuid().ToString();//为该Item指定元素优化
                     items[i].ItemPath = null;
-                    items[i].ItemName = itemcolloction[i].ToString();//为该Item指定名字
+                    items[i].ItemName = itemNames[i];//为该Item指定名字
                 }
-                Opc.Da.ItemResult[] a = _readSubscription.AddItems(items);//向组内添加标记
+                _readSubscription.AddItems(items);//向组内添加标记
                 // _plcStates must exist before the DataChanged handler is attached, because the
                 // handler copies into it.
                 _plcStates = new Int32[Convert.ToInt32(devinfo28.Dbw2Getlength)]; 
@@ -374,16 +373,15 @@ namespace GARVOZA.OPCClient
                 state.Deadband = 0.0f;//指定认为是值更改的最小百分比（0.0f - 100.0f），在该示例中百分比依据EngineeringUnits属性。对不是Analog类型的数据点可忽略
                 state.Locale = null; //字段用于指定对Opc服务器做数据访问操作时返回给服务器的信息的语言类型
                 subscription = (Opc.Da.Subscription)m_server.CreateSubscription(state);//创建订阅，并返回自身                
-                string[] itemcolloction = itemnames;
-                Opc.Da.Item[] items = new Opc.Da.Item[itemcolloction.Length];
+                Opc.Da.Item[] items = new Opc.Da.Item[itemnames.Length];
                 for (int i = 0; i < items.Length; i++)
                 {
                     items[i] = new Opc.Da.Item();
                     items[i].ClientHandle = Guid.NewGuid().ToString();//为该Item指定元素优化
                     items[i].ItemPath = null;
-                    items[i].ItemName = plcConnectionID + itemcolloction[i].ToString();//为该Item指定名字
+                    items[i].ItemName = plcConnectionID + itemnames[i].ToString();//为该Item指定名字
                 }
-                Opc.Da.ItemResult[] a = subscription.AddItems(items);//向组内添加标记
+                subscription.AddItems(items);//向组内添加标记
                 return subscription;
             }
             catch (Exception ex)
@@ -553,7 +551,7 @@ namespace GARVOZA.OPCClient
                     items[i].ItemPath = null;
                     items[i].ItemName = _PLCconnectionID + itemnames[i];//为该Item指定名字
                 }
-                Opc.Da.ItemResult[] a = _writeSubscription.AddItems(items);//向组内添加标记
+                _writeSubscription.AddItems(items);//向组内添加标记
                 // The values follow the order of _writeSubscription.Items, so the group must be
                 // empty on entry or the values will not line up with the items.
                 Opc.Da.ItemValue[] itemvalues = new Opc.Da.ItemValue[_writeSubscription.Items.Length];
@@ -564,7 +562,7 @@ namespace GARVOZA.OPCClient
                 }
                 // The per-item write results are not checked; true only means no exception was
                 // thrown.
-                Opc.IdentifiedResult[] results = _writeSubscription.Write(itemvalues);
+                _writeSubscription.Write(itemvalues);
                 _writeSubscription.RemoveItems(_writeSubscription.Items);
                 return true;
             }
@@ -596,7 +594,7 @@ namespace GARVOZA.OPCClient
                     items[i].ItemPath = null;
                     items[i].ItemName = _PLCconnectionID + itemnames[i];//为该Item指定名字
                 }
-                Opc.Da.ItemResult[] a = _writeSubscription.AddItems(items);//向组内添加标记
+                _writeSubscription.AddItems(items);//向组内添加标记
 
                 Opc.Da.ItemValue[] itemvalues = new Opc.Da.ItemValue[itemnames.Length];
                 for (int i = 0; i < itemnames.Length; i++)
@@ -604,7 +602,7 @@ namespace GARVOZA.OPCClient
                     itemvalues[i] = new Opc.Da.ItemValue(_writeSubscription.Items[i]);
                     itemvalues[i].Value = itemvalue;
                 }
-                Opc.IdentifiedResult[] results = _writeSubscription.Write(itemvalues);
+                _writeSubscription.Write(itemvalues);
                 _writeSubscription.RemoveItems(_writeSubscription.Items);
                 GC.Collect();
                 return true;
@@ -642,7 +640,7 @@ namespace GARVOZA.OPCClient
                     items[i].ItemPath = null;
                     items[i].ItemName = itemnames[i].ToString();//为该Item指定名字
                 }
-                Opc.Da.ItemResult[] a = _writeSubscription.AddItems(items);//向组内添加标记
+                _writeSubscription.AddItems(items);//向组内添加标记
                 //首先赋值
                 Opc.Da.ItemValue[] itemvalues = new Opc.Da.ItemValue[_writeSubscription.Items.Length];
                 for (int i = 0; i < _writeSubscription.Items.Length; i++)
@@ -650,7 +648,7 @@ namespace GARVOZA.OPCClient
                     itemvalues[i] = new Opc.Da.ItemValue(_writeSubscription.Items[i]);
                     itemvalues[i].Value = itemvalue[i];
                 }
-                Opc.IdentifiedResult[] results = _writeSubscription.Write(itemvalues);
+                _writeSubscription.Write(itemvalues);
                 _writeSubscription.RemoveItems(_writeSubscription.Items);
                 return true;
             }
@@ -681,7 +679,7 @@ namespace GARVOZA.OPCClient
                     items[i].ItemPath = null;
                     items[i].ItemName = _PLCconnectionID + itemnames[i];//为该Item指定名字
                 }
-                Opc.Da.ItemResult[] tmpresult = _tempSubscription.AddItems(items);//向组内添加标记
+                _tempSubscription.AddItems(items);//向组内添加标记
                 Opc.Da.ItemValueResult[] itemvalueresult = _tempSubscription.Read(_tempSubscription.Items);
                 // An empty itemnames throws here, and the catch turns that into a null return.
                 if (itemvalueresult[0].Quality == Opc.Da.Quality.Bad)
