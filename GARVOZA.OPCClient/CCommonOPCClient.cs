@@ -22,7 +22,7 @@ namespace GARVOZA.OPCClient
         /// Receives the state block of the device 65534 as Int32 values, one element per byte read
         /// from the controller.
         /// </summary>
-        public delegate void WimFrmNotify(Int32[] _RRword);
+        public delegate void WimFrmNotify(Int32[] states);
         public static WimFrmNotify _notifyer;
         /// <summary>
         /// Counts failed reads of the state block; SyncReadAllItems() stops once it passes 3 and
@@ -82,10 +82,10 @@ namespace GARVOZA.OPCClient
                     }
                     // The value is copied into bytes first and then widened to Int32. For example,
                     // a length of 4 gives 4 bytes and then 4 ints holding the same numbers.
-                    byte[] drrword = new byte[(int)devinfo28.Dbw2Getlength];
-                    Array.Copy((Array)values[0].Value, drrword, (int)devinfo28.Dbw2Getlength);
+                    byte[] stateBytes = new byte[(int)devinfo28.Dbw2Getlength];
+                    Array.Copy((Array)values[0].Value, stateBytes, (int)devinfo28.Dbw2Getlength);
                     Int32[] machine_state = new Int32[(int)devinfo28.Dbw2Getlength];
-                    Array.Copy((Array)drrword, machine_state, (int)devinfo28.Dbw2Getlength);
+                    Array.Copy(stateBytes, machine_state, (int)devinfo28.Dbw2Getlength);
                     _notifyer(machine_state);
                 }
             }
@@ -511,9 +511,9 @@ namespace GARVOZA.OPCClient
                 }
                 else
                 {
-                    byte[] drrword = new byte[(int)devinfo28.Dbw2Getlength];
-                    Array.Copy((Array)itemvalueresult[0].Value, drrword, (int)devinfo28.Dbw2Getlength);
-                    return drrword;
+                    byte[] stateBytes = new byte[(int)devinfo28.Dbw2Getlength];
+                    Array.Copy((Array)itemvalueresult[0].Value, stateBytes, (int)devinfo28.Dbw2Getlength);
+                    return stateBytes;
                 }
             }
             catch (Exception ex)

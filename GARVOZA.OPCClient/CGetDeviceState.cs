@@ -52,15 +52,15 @@ namespace GARVOZA.OPCClient
                         // 65534 whatever DeviceIndex is, cut or padded to this device's
                         // Dbw2Getlength.
                         int[] machine_state = new Int32[(int)devinfo.Dbw2Getlength];
-                        byte[] rrword = CCommonOPCClient.SyncReadAllItems();
-                        if (rrword == null)
+                        byte[] stateBytes = CCommonOPCClient.SyncReadAllItems();
+                        if (stateBytes == null)
                         {
                             _commLayerError = "OPCClient.CGetDeviceState.GetDeviceState：" + CCommonOPCClient.OpcError;
                             return null;
                         }
                         else
                         {
-                            Array.Copy(rrword, machine_state, (int)devinfo.Dbw2Getlength);
+                            Array.Copy(stateBytes, machine_state, (int)devinfo.Dbw2Getlength);
                         }
                         return machine_state;
                     //1 圆盘冲床设备 从DB2中读取状态
