@@ -185,7 +185,7 @@ namespace GARVOZA.OPCClient
                 CCommonOPCClient.Hostname = AppSettings.GetValue("HostName");
                 CCommonOPCClient.ProgID = AppSettings.GetValue("OPCProgID");
                 // The acknowledgement always goes to the first byte of the device block.
-                string[] itemvalue2 = new string[] { "DB2,byte" + Convert.ToString(devinfo.Dbw2Address) };
+                string[] flagItemNames = new string[] { "DB2,byte" + Convert.ToString(devinfo.Dbw2Address) };
                 switch (devinfo.DeviceKind.ToString())
                 {
                     //7 定长切管机
@@ -258,7 +258,7 @@ namespace GARVOZA.OPCClient
                 {
                     //处理第一个字节
                     string[] thedata = new string[] { "2" };
-                    if (!CCommonOPCClient.SyncWriteAllItemValue(itemvalue2, thedata))
+                    if (!CCommonOPCClient.SyncWriteAllItemValue(flagItemNames, thedata))
                     {
                         _commLayerError = "OPCClient.CGetDeviceState.GetDeviceState：" + CCommonOPCClient.OpcError;
                         return null;
