@@ -14,7 +14,7 @@ namespace GARVOZA.OPCClient
     /// </summary>
     public sealed class CommModeCreate
     {
-        private static string path = "";
+        private static string assemblyName = "";
         /// <summary>
         /// 私有构造，防止实例化
         /// </summary>
@@ -33,9 +33,9 @@ namespace GARVOZA.OPCClient
             // null when no such type exists, and the cast then passes the null on to the caller.
             try
             {
-                path = GetPath(Devices);
-                string classpath = path + ".CGetDeviceState";
-                return (IGetDeviceState)Assembly.Load(path).CreateInstance(classpath);
+                assemblyName = GetAssemblyName(Devices);
+                string className = assemblyName + ".CGetDeviceState";
+                return (IGetDeviceState)Assembly.Load(assemblyName).CreateInstance(className);
             }
             catch (Exception e)
             {
@@ -51,12 +51,12 @@ namespace GARVOZA.OPCClient
             try
             {
                 // The assembly name is stored in a static field shared by both factory methods.
-                path = GetPath(Devices);
-                string classpath = path + ".CSendDeviceOrder";
+                assemblyName = GetAssemblyName(Devices);
+                string className = assemblyName + ".CSendDeviceOrder";
                 // Loads the assembly by its display name and instantiates
                 // "GARVOZA.OPCClient.CSendDeviceOrder". A missing assembly throws; a missing type
                 // yields null.
-                return (ISendDeviceOrder)Assembly.Load(path).CreateInstance(classpath);
+                return (ISendDeviceOrder)Assembly.Load(assemblyName).CreateInstance(className);
             }
             catch (Exception e)
             {
@@ -67,7 +67,7 @@ namespace GARVOZA.OPCClient
         /// 返回本层DLL名称
         /// </summary>
         /// <returns></returns>
-        private static string GetPath(int Devices)
+        private static string GetAssemblyName(int Devices)
         {
             // Every device index maps to the same assembly name, so all devices get the same
             // sender and state-reader types.
