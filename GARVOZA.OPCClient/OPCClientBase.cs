@@ -254,14 +254,14 @@ namespace GARVOZA.OPCClient
                     #endregion
                     #region 3、写数据至历史状态表NDC_STATE
                     //写条码，标志位均写写至DBWStart
-                    string a = "";
+                    string logText = "";
                     // Joins the nine values the PLC last received, each prefixed with "**". The
                     // first value is the MessageIndex, not 0.
                     for (int i = 0; !(i > 8); i++)
                     {
-                        a += "**"+ItemValues[i];
+                        logText += "**"+ItemValues[i];
                     }
-                    CCarryConvert.WriteDarkCasket("OPCClient", "SendDeviceOrder", DeviceIndex.ToString(), a);
+                    CCarryConvert.WriteDarkCasket("OPCClient", "SendDeviceOrder", DeviceIndex.ToString(), logText);
                     // The barcode write happens after the command and the log. A barcode failure
                     // returns false even though the command is already in the PLC.
                     if (!WriteBarcode(DeviceIndex, TaskIndex))
@@ -393,12 +393,12 @@ namespace GARVOZA.OPCClient
                 #endregion
                 #region 2、写数据至历史状态表NDC_STATE
                 //写条码，标志位均写写至DBWStart
-                string a = "";
+                string logText = "";
                 for (int i = 0; !(i > lastItem); i++)
                 {
-                    a = a + "**" + ItemValues[i];
+                    logText = logText + "**" + ItemValues[i];
                 }
-                CCarryConvert.WriteDarkCasket("OPCClient", "SendDeviceOrder", DeviceIndex.ToString(), a);
+                CCarryConvert.WriteDarkCasket("OPCClient", "SendDeviceOrder", DeviceIndex.ToString(), logText);
                 // The attached barcode is written only when MessageIndex is 1; other message
                 // values skip it.
                 if (MessageIndex == 1)
@@ -493,12 +493,12 @@ namespace GARVOZA.OPCClient
                 }
                 #region 2、写数据至历史状态表NDC_STATE
                 //写条码，标志位均写写至DBWStart
-                string a = "";
+                string logText = "";
                 for (int i = 0; !(i > lastItem); i++)
                 {
-                    a = a + "**" + ItemValues[i];
+                    logText = logText + "**" + ItemValues[i];
                 }
-                CCarryConvert.WriteDarkCasket("OPCClient", "SendDeviceOrder", DeviceIndex.ToString(), a);
+                CCarryConvert.WriteDarkCasket("OPCClient", "SendDeviceOrder", DeviceIndex.ToString(), logText);
                 if (MessageIndex == 1)
                 {
                     if (!WriteBarcode(DeviceIndex, TaskIndex))
