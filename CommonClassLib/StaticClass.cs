@@ -112,14 +112,14 @@ namespace CommonClassLib
                 // check, so several tasks without a barcode are allowed.
                 if (STOCK_BARCODE != "")
                 {
-                    DataView dvcsm = DbHelperSQL.Query("select * from T_Manage_Task where FPALLETBARCODE = '" + SqlEscape(STOCK_BARCODE) + "'").Tables[0].DefaultView;
-                    if (dvcsm.Count > 0)
+                    DataView palletTasks = DbHelperSQL.Query("select * from T_Manage_Task where FPALLETBARCODE = '" + SqlEscape(STOCK_BARCODE) + "'").Tables[0].DefaultView;
+                    if (palletTasks.Count > 0)
                     {
                         sResult = "此托盘任务已存在。";
                         return false;
                     }
                 }
-                object obj;
+                object laneWay;
                 string ISTARTCELL = "";
                 string IEND = "";
                 char[] d = { '-' };
@@ -130,11 +130,11 @@ namespace CommonClassLib
                 int ISCOLBEGIN = 0;int ISLAYERBEGIN=0;int IECOLEND=0;int IELAYEREND=0;
                 if (!Information.IsNumeric(START_DEVICE))
                 {
-                    DataView dv11 = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + SqlEscape(START_DEVICE) + "'").Tables[0].DefaultView;
-                    if (dv11.Count > 0)
+                    DataView cellView = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + SqlEscape(START_DEVICE) + "'").Tables[0].DefaultView;
+                    if (cellView.Count > 0)
                     {
-                        FLANEWAY = dv11[0]["FLaneWay"].ToString();
-                        FSTACK = Convert.ToInt32(dv11[0]["FStack"]).ToString();
+                        FLANEWAY = cellView[0]["FLaneWay"].ToString();
+                        FSTACK = Convert.ToInt32(cellView[0]["FStack"]).ToString();
                         // The start cell code is read by fixed position: characters 3-4 give the
                         // column and 6-7 the layer, so a code shorter than 8 characters or with
                         // non-digits there throws and the whole call fails through the catch
@@ -148,11 +148,11 @@ namespace CommonClassLib
                 // stack are then the end cell's.
                 if (!Information.IsNumeric(END_DEVICE))
                 {
-                    DataView dv11 = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + SqlEscape(END_DEVICE) + "'").Tables[0].DefaultView;
-                    if (dv11.Count > 0)
+                    DataView cellView = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + SqlEscape(END_DEVICE) + "'").Tables[0].DefaultView;
+                    if (cellView.Count > 0)
                     {
-                        FLANEWAY = dv11[0]["FLaneWay"].ToString();
-                        FSTACK = Convert.ToInt32(dv11[0]["FStack"]).ToString();
+                        FLANEWAY = cellView[0]["FLaneWay"].ToString();
+                        FSTACK = Convert.ToInt32(cellView[0]["FStack"]).ToString();
                         IECOLEND = Convert.ToInt32(END_DEVICE.Substring(3, 2));
                         IELAYEREND = Convert.ToInt32(END_DEVICE.Substring(6, 2));
                     }
@@ -172,10 +172,10 @@ namespace CommonClassLib
                 }
                 else
                 {
-                    obj = DbHelperSQL.GetSingle("SELECT FLaneWay FROM ST_CELL where FCELLCODE='" + SqlEscape(START_DEVICE) + "'");
-                    if (obj != null)
+                    laneWay = DbHelperSQL.GetSingle("SELECT FLaneWay FROM ST_CELL where FCELLCODE='" + SqlEscape(START_DEVICE) + "'");
+                    if (laneWay != null)
                     {
-                        start_device = Convert.ToInt32(obj); //
+                        start_device = Convert.ToInt32(laneWay); //
                     }
                     else
                     {
@@ -196,10 +196,10 @@ namespace CommonClassLib
                     // failing.
                     if (END_DEVICE != "")
                     {
-                        obj = DbHelperSQL.GetSingle("SELECT FLaneWay FROM ST_CELL where FCELLCODE='" + SqlEscape(END_DEVICE) + "'");
-                        if (obj != null)
+                        laneWay = DbHelperSQL.GetSingle("SELECT FLaneWay FROM ST_CELL where FCELLCODE='" + SqlEscape(END_DEVICE) + "'");
+                        if (laneWay != null)
                         {
-                            end_device = Convert.ToInt32(obj);
+                            end_device = Convert.ToInt32(laneWay);
                         }
                         else
                         {
@@ -293,10 +293,10 @@ namespace CommonClassLib
 
                 // The counter row is read a second time; the stored value only moves forward,
                 // except that a wrap back to 1 is always written so the sequence can restart.
-                DataView dv44 = DbHelperSQL.Query("select F_ManageTaskIndex from T_Base_Manage_Task_Index_Auto_Task").Tables[0].DefaultView;
-                if (dv44.Count > 0)
+                DataView counterView = DbHelperSQL.Query("select F_ManageTaskIndex from T_Base_Manage_Task_Index_Auto_Task").Tables[0].DefaultView;
+                if (counterView.Count > 0)
                 {
-                    if (_ManageIdx <= Convert.ToInt32(dv44[0]["F_ManageTaskIndex"]))
+                    if (_ManageIdx <= Convert.ToInt32(counterView[0]["F_ManageTaskIndex"]))
                     {
                         if (_ManageIdx == 1)
                         {
