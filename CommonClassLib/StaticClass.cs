@@ -122,7 +122,6 @@ namespace CommonClassLib
                 object laneWay;
                 string ISTARTCELL = "";
                 string IEND = "";
-                char[] d = { '-' };
                 // FLANEWAY and FSTACK stay "-1" when the cell is not found here and are written
                 // unquoted into the insert, so they must stay numeric text.
                 int start_device = 0, end_device = 0; string FLANEWAY = "-1"; string FSTACK = "-1";
@@ -211,7 +210,6 @@ namespace CommonClassLib
 
                 }
 
-                int TASK_LEVEL_ = TASK_LEVEL;
 
 
                 // Assumes t_warehouse has at least one row; with none, dv[0] throws and the call
@@ -227,9 +225,9 @@ namespace CommonClassLib
                      + "FTASKLEVEL, FISRETURN,FSTARTWAREHOUSE, FSTARTCELL, FSTARTDEVICE,FENDWAREHOUSE,FENDCELL,FENDDEVICE, "
                      + "FSTATUS,FIntoStepOK,FREMARK,FLANEWAY,FSTACK,FUseAwayFork,SENDOUT_TYPE,"
                      + "FStartCol,FStartLayer,FEndCol,FEndLayer,PICKUP_LOCATION,PICKUP_TYPE,IS_PICKUP,IS_OUT,BOX_LABLE,LAST_BOX_REMARK) " +
-                     "VALUES (" + _ManageIdx.ToString() + ",1,'" + SqlEscape(TASK_NO) + "',0,'" + SqlEscape(STOCK_BARCODE) + "','" + SqlEscape(CONTROL_TASK_TYPE) + "'," + TASK_LEVEL_.ToString() + ",'"
-                     + 0.ToString() + "','1','" + SqlEscape(ISTARTCELL) + "','" + start_device.ToString() + "','1','" + SqlEscape(IEND) + "','" + end_device.ToString() + "','0','"
-                     + 0.ToString() + "','',"
+                     "VALUES (" + _ManageIdx.ToString() + ",1,'" + SqlEscape(TASK_NO) + "',0,'" + SqlEscape(STOCK_BARCODE) + "','" + SqlEscape(CONTROL_TASK_TYPE) + "'," + TASK_LEVEL.ToString() + ",'"
+                     + "0" + "','1','" + SqlEscape(ISTARTCELL) + "','" + start_device.ToString() + "','1','" + SqlEscape(IEND) + "','" + end_device.ToString() + "','0','"
+                     + "0" + "','',"
                      + FLANEWAY + "," + FSTACK + ",'" + FUSEAWAYFORK + "'," + SENDOUT_TYPE + "," + ISCOLBEGIN.ToString() + "," + ISLAYERBEGIN.ToString() + "," + IECOLEND.ToString() + "," + IELAYEREND.ToString() + ","
                      + PICKUP_LOCATION.ToString() + "," + (PICKUP_TYPE == "" ? "0" : Convert.ToInt32(PICKUP_TYPE).ToString()) + "," + (IS_PICKUP ? 1 : 0).ToString() + "," + (IS_OUT ? 1 : 0).ToString() + ",'" + SqlEscape(BOX_LABLE) + "'," + (IS_LASTBOX ? 1 : 0).ToString() + ")";
 

@@ -45,8 +45,7 @@ namespace CommonClassLib
             StreamReader sr = new StreamReader(stream);
             // Strips the xsi/xsd declarations only when they appear together in exactly this order
             // and spacing; any other form is left in the output.
-            var str = sr.ReadToEnd().Replace(" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"", string.Empty);
-            return str;
+            return sr.ReadToEnd().Replace(" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"", string.Empty);
 
         }
     }
