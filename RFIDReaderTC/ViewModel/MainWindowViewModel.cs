@@ -161,16 +161,16 @@ namespace RFIDReaderTC.ViewModel
                 {
                     System.Windows.Controls.TextBox? tb = sender as System.Windows.Controls.TextBox;
                     string str = tb.Text;
-                    int n1 = tb.SelectionStart;
-                    int n2 = tb.SelectionLength;
+                    int selectionStart = tb.SelectionStart;
+                    int selectionLength = tb.SelectionLength;
                     // The text the box would hold after this keystroke is built by replacing the
                     // current selection. For example, typing "5" with "330" selected gives "5".
-                    string strAfterInput = str.Remove(n1, n2).Insert(n1, e.Text);
-                    if (int.TryParse(strAfterInput, out int val1))
+                    string strAfterInput = str.Remove(selectionStart, selectionLength).Insert(selectionStart, e.Text);
+                    if (int.TryParse(strAfterInput, out int value))
                     {
                         // The resulting value must stay within 0 to 3300, or the keystroke is
                         // blocked.
-                        if (val1 < 0 || val1 > 3300)
+                        if (value < 0 || value > 3300)
                         {
                             e.Handled = true;
                         }
@@ -316,11 +316,11 @@ namespace RFIDReaderTC.ViewModel
         /// </summary>
         public ServiceReference1.RGDWCSServiceClient _I_RFID;
         private MainWindow main;
-        public MainWindowViewModel(MainWindow mn)
+        public MainWindowViewModel(MainWindow mainWindow)
         {
             ReaderPerson = true;
             ReadIsOpen = false;
-            main = mn;
+            main = mainWindow;
             // 订阅集合变化事件
             tagInfos.CollectionChanged += TagInfos_CollectionChanged;
             goodsTagInfos.CollectionChanged += TagInfos_CollectionChanged;  // 订阅集合变化事件
@@ -342,7 +342,7 @@ namespace RFIDReaderTC.ViewModel
             Task.Run(() =>
             {
                 _I_RFID = new ServiceReference1.RGDWCSServiceClient();
-                WebServerInint();
+                WebServerInit();
                 CommonClassLib.ListenDll.LV_InitDllEx(0);
                 // 清除LED屏
                 string sResult = string.Empty;
@@ -356,7 +356,7 @@ namespace RFIDReaderTC.ViewModel
         /// <summary>
         /// 初始化WebServer
         /// </summary>
-        public async void WebServerInint()
+        public async void WebServerInit()
         {
             try
             {
@@ -381,57 +381,56 @@ namespace RFIDReaderTC.ViewModel
         {
             // Each call adds one paragraph to the shared document, so the log grows for as long as
             // the app runs.
-            FlowDocument flowDocument = RichText;
             Paragraph flowFirstPara = new Paragraph();
 
             // 标粗
-            Run bold2 = new Run("上传时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-            bold2.Foreground = Brushes.Black;
-            bold2.FontWeight = FontWeights.Bold;
-            flowFirstPara.Inlines.Add(bold2);
+            Run timeRun = new Run("上传时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            timeRun.Foreground = Brushes.Black;
+            timeRun.FontWeight = FontWeights.Bold;
+            flowFirstPara.Inlines.Add(timeRun);
 
             flowFirstPara.Inlines.Add(new LineBreak());
             flowFirstPara.Inlines.Add(new LineBreak());
 
 
 
-            Run noparameter33 = new Run("-----------箱条码-----------");
-            noparameter33.FontWeight = FontWeights.Bold;
-            flowFirstPara.Inlines.Add(noparameter33);
+            Run boxHeader = new Run("-----------箱条码-----------");
+            boxHeader.FontWeight = FontWeights.Bold;
+            flowFirstPara.Inlines.Add(boxHeader);
 
             flowFirstPara.Inlines.Add(new LineBreak());
             // The lists are serialised at the moment of logging, which may be after the reply
             // arrives rather than when the upload was sent.
-            Run noparameter3 = new Run(JsonConvert.SerializeObject(TagInfos));
+            Run boxTagsRun = new Run(JsonConvert.SerializeObject(TagInfos));
             flowFirstPara.Inlines.Add(new LineBreak());
-            flowFirstPara.Inlines.Add(noparameter3);
+            flowFirstPara.Inlines.Add(boxTagsRun);
             flowFirstPara.Inlines.Add(new LineBreak());
             flowFirstPara.Inlines.Add(new LineBreak());
 
-            Run noparameter34 = new Run("-----------表条码-----------");
-            noparameter34.FontWeight = FontWeights.Bold;
-            flowFirstPara.Inlines.Add(noparameter34);
+            Run goodsHeader = new Run("-----------表条码-----------");
+            goodsHeader.FontWeight = FontWeights.Bold;
+            flowFirstPara.Inlines.Add(goodsHeader);
 
             flowFirstPara.Inlines.Add(new LineBreak());
             flowFirstPara.Inlines.Add(new LineBreak());
-            Run noparameter4 = new Run(JsonConvert.SerializeObject(GoodsTagInfos));
-            flowFirstPara.Inlines.Add(noparameter4);
+            Run goodsTagsRun = new Run(JsonConvert.SerializeObject(GoodsTagInfos));
+            flowFirstPara.Inlines.Add(goodsTagsRun);
             flowFirstPara.Inlines.Add(new LineBreak());
 
 
-            Run noparameter12 = new Run("-----------上传结果-----------");
-            noparameter12.FontWeight = FontWeights.Bold;
+            Run resultHeader = new Run("-----------上传结果-----------");
+            resultHeader.FontWeight = FontWeights.Bold;
             flowFirstPara.Inlines.Add(new LineBreak());
-            flowFirstPara.Inlines.Add(noparameter12);
+            flowFirstPara.Inlines.Add(resultHeader);
 
 
-            Run noparameter = new Run(txt);
+            Run resultRun = new Run(txt);
             flowFirstPara.Inlines.Add(new LineBreak());
             flowFirstPara.Inlines.Add(new LineBreak());
-            flowFirstPara.Inlines.Add(noparameter);
+            flowFirstPara.Inlines.Add(resultRun);
             flowFirstPara.Inlines.Add(new LineBreak());
 
-            flowDocument.Blocks.Add(flowFirstPara);
+            RichText.Blocks.Add(flowFirstPara);
 
             // The log scrolls to the end so the newest upload stays visible.
             main.Mesg.ScrollToEnd();
@@ -600,8 +599,8 @@ namespace RFIDReaderTC.ViewModel
                             Task.Run(() =>
                             {
                                 // 查询仓库任务类型
-                                object tmpobject = dbo.GetSingle("select F_TASK_TYPE from T_WareHouse");
-                                string MaualFlag = tmpobject?.ToString();
+                                object taskType = dbo.GetSingle("select F_TASK_TYPE from T_WareHouse");
+                                string manualFlag = taskType?.ToString();
                                 // The read window lasts 5 seconds. The stop, the LED refresh and
                                 // the upload all follow it on the UI thread.
                                 Thread.Sleep(5000);
@@ -643,19 +642,19 @@ namespace RFIDReaderTC.ViewModel
             if (rdr != null) { rdr.Disconnect(); rdr = null; }
             // Power is set for 16 antenna ports, but the read plan below only uses ports 1 to 8.
             // Ports 9 to 16 get the 3300 default from GetReadPower.
-            int num = 16;
+            int antennaCount = 16;
             try
             {
                 //create a connection to the module.
-                rdr = ModuleTech.Reader.Create(ReadUrl, ModuleTech.Region.NA, num);
+                rdr = ModuleTech.Reader.Create(ReadUrl, ModuleTech.Region.NA, antennaCount);
             }
             catch (Exception)
             {
                 return false;
             }
             ushort power_max = Convert.ToUInt16(rdr.ParamGet("RfPowerMax"));
-            ModuleTech.AntPower[] anPower = new ModuleTech.AntPower[num];
-            for (int i = 0; i < num; i++)
+            ModuleTech.AntPower[] anPower = new ModuleTech.AntPower[antennaCount];
+            for (int i = 0; i < antennaCount; i++)
             {
                 anPower[i].AntId = (byte)(i + 1);
                 anPower[i].ReadPower = GetReadPower(i + 1);
@@ -712,8 +711,6 @@ namespace RFIDReaderTC.ViewModel
         {
             try
             {
-                // 显示
-                ModuleTech.Reader rd = (ModuleTech.Reader)sender;
                 // Each event appends its batch to tagList, under the lock ProcessTags copies and
                 // clears it with, so no earlier unprocessed batch is lost.
                 lock (lockObj)
@@ -742,7 +739,7 @@ namespace RFIDReaderTC.ViewModel
         {
             // 3300 is returned for any port outside 1 to 8. It matches the upper limit accepted by
             // the antenna text boxes.
-            ushort ReadPower = Convert.ToUInt16(3300);
+            ushort ReadPower = 3300;
             switch (i)
             {
                 // Convert.ToUInt16 throws if the setting is missing, not numeric, or outside 0 to
@@ -780,15 +777,15 @@ namespace RFIDReaderTC.ViewModel
         {
             StringBuilder strXml = new StringBuilder();
             strXml.Append("<RFIDRequest>").Append("\n");
-            // The device ID must match the one registered in WebServerInint.
+            // The device ID must match the one registered in WebServerInit.
             strXml.Append("<BindingDeviceID>").Append("12002").Append("</BindingDeviceID>").Append("\n");
 
-            string boxBarCode = "";
+            string goodsCode = "";
             string boxCode = "";
 
             strXml.Append("<BoxRFID>").Append("\n");
             StringBuilder strXmlBoxCode = new StringBuilder();
-            StringBuilder strXmlBoxBarCode = new StringBuilder();
+            StringBuilder strXmlGoodsCode = new StringBuilder();
             // Empty lists still produce empty BoxRFID and GoodsRFID elements, so the request is
             // always sent.
             foreach (TagInfo item in TagInfos)
@@ -800,14 +797,14 @@ namespace RFIDReaderTC.ViewModel
             }
             foreach (TagInfo item in GoodsTagInfos)
             {
-                boxBarCode += item.Tag + ",";
-                strXmlBoxBarCode.Append("<GoodsCode>").Append(item.Tag).Append("</GoodsCode>").Append("\n");
+                goodsCode += item.Tag + ",";
+                strXmlGoodsCode.Append("<GoodsCode>").Append(item.Tag).Append("</GoodsCode>").Append("\n");
             }
             strXml.Append(strXmlBoxCode);
             strXml.Append("</BoxRFID>").Append("\n");
 
             strXml.Append("<GoodsRFID>").Append("\n");
-            strXml.Append(strXmlBoxBarCode);
+            strXml.Append(strXmlGoodsCode);
             strXml.Append("</GoodsRFID>").Append("\n");
             strXml.Append("</RFIDRequest>").Append("\n");
             // The service reply text is written to the log as it is returned, through TxtAdd. A
