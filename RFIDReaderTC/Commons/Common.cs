@@ -21,13 +21,13 @@ namespace RFIDReaderTC.Commons
         {
             // Prefixes are split on ',' only, with no trimming, so "TS, TI" needs a leading space
             // before TI. A trailing comma adds an empty prefix, which matches every barcode.
-            string[] chk = strCheck.Split(',');
+            string[] prefixes = strCheck.Split(',');
 
-            foreach(string str in chk)
+            foreach(string prefix in prefixes)
             {
                 // The length check keeps Substring from throwing on barcodes shorter than the
                 // prefix. The comparison ignores case, so "ts123" matches "TS".
-                if (barcode.Length >= str.Length && barcode.Substring(0, str.Length).ToLower() == str.ToLower())
+                if (barcode.Length >= prefix.Length && barcode.Substring(0, prefix.Length).ToLower() == prefix.ToLower())
                     return true;
             }
 

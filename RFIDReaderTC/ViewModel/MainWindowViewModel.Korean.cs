@@ -121,7 +121,7 @@ namespace RFIDReaderTC.ViewModel
         /// Builds the client on a worker thread. Only EndpointNotFoundException turns into
         /// ReaderPerson = false; any other exception surfaces from this async void method.
         /// </summary>
-        public async void WebServerInint()
+        public async void WebServerInit()
         {
             await Task.Run(() =>
             {
@@ -145,18 +145,18 @@ namespace RFIDReaderTC.ViewModel
         /// <param name="txt">Title|Time|Content</param>
         public void TxtAdd(string txt)
         {
-            // txt needs at least two '|' separators or temp[2] throws; anything after a third '|'
+            // txt needs at least two '|' separators or parts[2] throws; anything after a third '|'
             // is dropped, so content must not contain '|'.
-            string[] temp = txt.Split('|');
+            string[] parts = txt.Split('|');
             TxtColor tColor = new TxtColor();
             tColor.Title = new SolidColorBrush(Colors.Blue);
             tColor.Time = new SolidColorBrush(Colors.Black);
             tColor.Content = new SolidColorBrush(Colors.Black);
 
             TxtComponent tTxt = new TxtComponent();
-            tTxt.Title = temp[0];
-            tTxt.Time = temp[1];
-            tTxt.Content = temp[2];
+            tTxt.Title = parts[0];
+            tTxt.Time = parts[1];
+            tTxt.Content = parts[2];
 
             Paragraph tParagraph = new Paragraph();
             // Title and time are joined with no space between them; only the content gets a
