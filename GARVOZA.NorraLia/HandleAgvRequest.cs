@@ -30,11 +30,10 @@ namespace GARVOZA.NorraLia
             response.code = "1";
             response.message = "pick up location have not goods";
             object task_type = DbHelperSQL.GetSingle("select F_TASK_TYPE from t_warehouse");
-            object task_type1 = DbHelperSQL.GetSingle("select split_flag from io_rfid");
-            string res;
+            object splitFlag = DbHelperSQL.GetSingle("select split_flag from io_rfid");
             if (task_type.ToString() == "Inventory")
             {
-                if (task_type1.ToString() == "True")
+                if (splitFlag.ToString() == "True")
                    {
                     var station = BaseDeviceService.GetDeviceInfo(12004);
                     if (station.SplitByte_0 == 1)
@@ -57,8 +56,7 @@ namespace GARVOZA.NorraLia
                     response.message = null;
                 }
             }
-            res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
         public static string takeDiliveryComplete(string content)
         {
@@ -75,8 +73,7 @@ namespace GARVOZA.NorraLia
             response.success = true;
             response.code = "0";
             response.message = null;
-            var res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
         public static string putDiliveryRequest(string content)
         {
@@ -95,8 +92,7 @@ namespace GARVOZA.NorraLia
                 response.code = "1";
                 response.message = "destination has been occupied";
             }
-            var res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
         public static string putDiliveryComplete(string content)
         {
@@ -111,29 +107,28 @@ namespace GARVOZA.NorraLia
             response.success = true;
             response.code = "0";
             response.message = null;
-            var res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
         public static string putComplete(string content)
         {
             BoxReleased boxReleased = JsonConvert.DeserializeObject<BoxReleased>(content); 
             DataView warehouseDataView= DbHelperSQL.Query("select * from t_warehouse").Tables[0].DefaultView;
-            DataView DataView = DbHelperSQL.Query("select * from T_Manage_task where FPALLETBARCODE='" + EscapeSql(boxReleased.containerCode) + "'").Tables[0].DefaultView;
-            string FCONTROLTASKTYPE = DataView.Count > 0 ? DataView[0]["FCONTROLTASKTYPE"].ToString() : "";
-            string FENDCELL = DataView.Count > 0 ? DataView[0]["FENDCELL"].ToString() : "";
+            DataView manageTaskDataView = DbHelperSQL.Query("select * from T_Manage_task where FPALLETBARCODE='" + EscapeSql(boxReleased.containerCode) + "'").Tables[0].DefaultView;
+            string FCONTROLTASKTYPE = manageTaskDataView.Count > 0 ? manageTaskDataView[0]["FCONTROLTASKTYPE"].ToString() : "";
+            string FENDCELL = manageTaskDataView.Count > 0 ? manageTaskDataView[0]["FENDCELL"].ToString() : "";
             // AGV确认放箱子到货叉，WCS删除生产任务（指令5）
             DbHelperSQL.ExecuteSql("delete t_monitor_task where F_DeviceCommandIndex=5 and F_TxtParam='" + EscapeSql(boxReleased.containerCode) + "'");
             //电池箱子放进来时
-            if (DataView.Count > 0 && DataView[0]["FCONTROLTASKTYPE"].ToString() == "1")
+            if (manageTaskDataView.Count > 0 && manageTaskDataView[0]["FCONTROLTASKTYPE"].ToString() == "1")
             {
                 DbHelperSQL.ExecuteSql("delete t_manage_task where FPALLETBARCODE='" + EscapeSql(boxReleased.containerCode) + "'");
             }
-            if (warehouseDataView[0]["F_TASK_STATUS"].ToString() != "FREE" && DataView.Count > 0)
+            if (warehouseDataView[0]["F_TASK_STATUS"].ToString() != "FREE" && manageTaskDataView.Count > 0)
             {
                 if (FCONTROLTASKTYPE == "1")
                 {
                     Task.Run(() =>{
-                        bool Result = new uploadStackIODet().Notify(warehouseDataView[0]["F_TASK_NO"].ToString(), "02", FENDCELL, out string sResult);
+                        new uploadStackIODet().Notify(warehouseDataView[0]["F_TASK_NO"].ToString(), "02", FENDCELL, out string sResult);
                     });
                 }
             }
@@ -141,8 +136,7 @@ namespace GARVOZA.NorraLia
             response.success = true;
             response.code = "0";
             response.message = null;
-            var res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
         public static string takeComplete(string content)
         {
@@ -153,8 +147,7 @@ namespace GARVOZA.NorraLia
             response.success = true;
             response.code = "0";
             response.message = null;
-            var res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
         public static string taskStatusHandle(string content)
         {
@@ -163,8 +156,7 @@ namespace GARVOZA.NorraLia
             response.success = true;
             response.code = "0";
             response.message = null;
-            var res = JsonConvert.SerializeObject(response);
-            return res;
+            return JsonConvert.SerializeObject(response);
         }
     }
 }

@@ -39,7 +39,6 @@ namespace GARVOZA.NorraLia
           try
           {
             httpobj.BeginGetContext(Result, null);
-            string txt_index = Guid.NewGuid().ToString();
             HttpListenerContext context = httpobj.EndGetContext(ar);
             HttpListenerRequest request = context.Request;
             HttpListenerResponse response = context.Response;
@@ -91,38 +90,31 @@ namespace GARVOZA.NorraLia
                 case "/agv/requestDilivery":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:requestDilivery    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                                    string takeDiliveryCommandresult = HandleAgvRequest.takeDiliveryRequest(requestData);
-                    return takeDiliveryCommandresult;
+                    return HandleAgvRequest.takeDiliveryRequest(requestData);
                 case "/agv/confirmDilivery":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:confirmDilivery    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                                    string takeDiliveryCompletedresult = HandleAgvRequest.takeDiliveryComplete(requestData);
-                    return takeDiliveryCompletedresult;
+                    return HandleAgvRequest.takeDiliveryComplete(requestData);
                 case "/agv/requestStore":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:requestStore    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                                    string putDiliveryCommandresult = HandleAgvRequest.putDiliveryRequest(requestData);
-                    return putDiliveryCommandresult;
+                    return HandleAgvRequest.putDiliveryRequest(requestData);
                 case "/agv/confirmStore":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:confirmStore    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                                    string putDiliveryCompletedresult = HandleAgvRequest.putDiliveryComplete(requestData);
-                    return putDiliveryCompletedresult;
+                    return HandleAgvRequest.putDiliveryComplete(requestData);
                 case "/agv/BoxStatusNotify":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:BoxStatusNotify    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                    string taskStatusHandleCommandresult = HandleAgvRequest.taskStatusHandle(requestData);
-                    return taskStatusHandleCommandresult;
+                    return HandleAgvRequest.taskStatusHandle(requestData);
                 case "/agv/BoxReleasedNotify":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:BoxReleasedNotify    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                    string confirmCommandresult = HandleAgvRequest.putComplete(requestData);
-                    return confirmCommandresult;
+                    return HandleAgvRequest.putComplete(requestData);
                 case "/agv/BoxTakenNotify":
                     ReadStringLOG = string.Format("AGV调用WCS    名称:BoxTakenNotify    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), requestData);
                     LogUtil.WriteLogNoTime("D:\\AGV通讯日志", "", ReadStringLOG);
-                    string takeCompletedresult = HandleAgvRequest.takeComplete(requestData);
-                    return takeCompletedresult;
+                    return HandleAgvRequest.takeComplete(requestData);
                 default:
                     return "";
                    }

@@ -17,7 +17,7 @@ namespace GARVOZA.NorraLia
             string url = agvip + "/rcs/api/orders/create/v3";
             string jsonmodel = Newtonsoft.Json.JsonConvert.SerializeObject(createOrder);
             string result = HttpServer.sendJsonToService(url, jsonmodel, "CreateOrder");
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<CreateOrderResponse>(result); ;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<CreateOrderResponse>(result);
         }
 
         /// <summary>
