@@ -44,7 +44,7 @@ namespace GARVOZA.FentaRen.JsonModel
     /// The lower-case property name allow becomes the JSON key as written; renaming it to Allow
     /// changes the serialized key.
     /// </summary>
-    public class bolleanBox
+    public class booleanBox
     {
         private bool _allow;
         public bool allow

@@ -30,7 +30,7 @@ namespace GARVOZA.FentaRen.JsonModel
     {
         private List<conveyors> conveyors;
 
-        public List<GARVOZA.FentaRen.JsonModel.conveyors> Conveyors
+        public List<conveyors> Conveyors
         {
             get { return conveyors; }
             set { conveyors = value; }
