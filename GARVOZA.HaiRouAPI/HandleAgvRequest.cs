@@ -11,8 +11,8 @@ namespace GARVOZA.HaiRouAPI
 {
     public   class HandleAgvRequest
     {
-        static string containercode = "";
-        static string tasktype = "";
+        static string lastContainerCode = "";
+        static string lastEventType = "";
         static string loc_no = "";
         public static string taskStatueResponse(string content)//WCS处理接口逻辑
         {
@@ -28,17 +28,16 @@ namespace GARVOZA.HaiRouAPI
                     //AGV开始取货
                     if (t.eventType.Equals("tote_load"))
                     {
-                        if (t.containerCode.Equals(containercode) && t.eventType.Equals(tasktype))
+                        if (t.containerCode.Equals(lastContainerCode) && t.eventType.Equals(lastEventType))
                         {
                             result.code = "0";
                             result.msg = "success";
                             result.data = "";
 
-                            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                            return responseStr;
+                            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                         }
-                        containercode = t.containerCode;
-                        tasktype = t.eventType;
+                        lastContainerCode = t.containerCode;
+                        lastEventType = t.eventType;
 
                         int states = 0;
                         DataView mView = DbHelperSQL.Query("select * from T_Manage_task where FPALLETBARCODE='" + SqlValue(t.containerCode) + "'").Tables[0].DefaultView;
@@ -53,18 +52,16 @@ namespace GARVOZA.HaiRouAPI
                                 result.msg = "success";
                                 result.data = "";
 
-                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                                return responseStr;
+                                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                             }
                             else
                             {
-                                containercode = "";
+                                lastContainerCode = "";
                                 result.code = "1";
                                 result.msg = "false";
                                 result.data = "";
 
-                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                                return responseStr;
+                                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                             }
                         }
                         else
@@ -84,8 +81,7 @@ namespace GARVOZA.HaiRouAPI
                                 result.msg = "success";
                                 result.data = "";
 
-                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                                return responseStr;
+                                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                             }
 
                             else
@@ -94,8 +90,7 @@ namespace GARVOZA.HaiRouAPI
                                 result.msg = "false";
                                 result.data = "";
 
-                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                                return responseStr;
+                                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                             }
                         }
 
@@ -103,17 +98,16 @@ namespace GARVOZA.HaiRouAPI
                     }
                     else if (t.eventType.Equals("tote_unload"))//AGV完成放货，WCS处理任务
                     {
-                        if (t.containerCode.Equals( containercode) && t.eventType.Equals(tasktype))
+                        if (t.containerCode.Equals( lastContainerCode) && t.eventType.Equals(lastEventType))
                         {
                             result.code = "0";
                             result.msg = "success";
                             result.data = "";
 
-                            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                            return responseStr;
+                            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                         }
-                        containercode = t.containerCode;
-                        tasktype = t.eventType;
+                        lastContainerCode = t.containerCode;
+                        lastEventType = t.eventType;
 
                         DataView mView = DbHelperSQL.Query("select * from T_Manage_task where FPALLETBARCODE='" + SqlValue(t.containerCode) + "'").Tables[0].DefaultView;
                         DataView stackMView1 = DbHelperSQL.Query("select * from T_warehouse").Tables[0].DefaultView;
@@ -138,19 +132,17 @@ namespace GARVOZA.HaiRouAPI
                                 result.msg = "success";
                                 result.data = "";
 
-                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                                return responseStr;
+                                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                             }
 
                             else
                             {
-                                containercode = "";
+                                lastContainerCode = "";
                                 result.code = "1";
                                 result.msg = "false";
                                 result.data = "";
 
-                                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                                return responseStr;
+                                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                             }
                         }
 
@@ -181,8 +173,7 @@ namespace GARVOZA.HaiRouAPI
                             result.msg = "success";
                             result.data = "";
 
-                            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                            return responseStr;
+                            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                         }
                        
                            
@@ -190,13 +181,12 @@ namespace GARVOZA.HaiRouAPI
                         else
                         {
                             ErrorCountAdd(11001);
-                            containercode = "";
+                            lastContainerCode = "";
                             result.code = "1";
                             result.msg = "false";
                             result.data = "";
 
-                            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                            return responseStr;
+                            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                         }
                     }
                     else
@@ -205,8 +195,7 @@ namespace GARVOZA.HaiRouAPI
                         result.msg = "success";
                         result.data = "";
 
-                        string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                        return responseStr;
+                        return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                     }
                 }
                 catch (Exception)//报错之后，不管什么任务都通知AGV，返回成功
@@ -215,8 +204,7 @@ namespace GARVOZA.HaiRouAPI
                     result.msg = "success";
                     result.data = "";
 
-                    string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                    return responseStr;
+                    return Newtonsoft.Json.JsonConvert.SerializeObject(result);
                 }
             }
             else
@@ -263,8 +251,7 @@ namespace GARVOZA.HaiRouAPI
                 result.msg = res ? "success" : "false";
                 result.data = "";
 
-                string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-                return responseStr;
+                return Newtonsoft.Json.JsonConvert.SerializeObject(result);
             }
             return "";
         }
@@ -297,12 +284,10 @@ namespace GARVOZA.HaiRouAPI
         /// <returns></returns>
         public static string ErrorMesResponse(string content)
         {
-            ApplyResult result = new ApplyResult();
-            result = Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(content);
+            ApplyResult result = Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(content);
             result.code = "0";
             result.msg = "success";
-            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-            return responseStr;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
         }
 
         /// <summary>
@@ -335,8 +320,7 @@ namespace GARVOZA.HaiRouAPI
             }
             //制作json并且返回
 
-            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-            return responseStr;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
         }
         /// <summary>
         /// 下机械手至输送线完成
@@ -351,8 +335,7 @@ namespace GARVOZA.HaiRouAPI
             result.code = "0";
             result.msg = "success";
 
-            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-            return responseStr;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
         }
         /// <summary>
         /// 取箱完成
@@ -366,8 +349,7 @@ namespace GARVOZA.HaiRouAPI
             result.code = "0";
             result.msg = "success";
 
-            string responseStr = Newtonsoft.Json.JsonConvert.SerializeObject(result);
-            return responseStr;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(result);
         }
 
     }

@@ -20,9 +20,9 @@ namespace GARVOZA.HaiRouAPI
         public static void start()
         {
             httpobj = new HttpListener();
-            string prefix1 = Common.AppSettings.GetValue("HaiRouServerUrl");
+            string prefix = Common.AppSettings.GetValue("HaiRouServerUrl");
 
-            httpobj.Prefixes.Add(prefix1);
+            httpobj.Prefixes.Add(prefix);
             httpobj.Start();
           
                 httpobj.BeginGetContext(new AsyncCallback(Result), null); //BeginGetContext获取客户端的请求
@@ -46,7 +46,6 @@ namespace GARVOZA.HaiRouAPI
             {
                 //BeginGetContext获取客户端即AGV请求执行EndGetContext完成异步操作   
                 httpobj.BeginGetContext(new AsyncCallback(Result), null); //准备接受下一次请求
-                var Id = Guid.NewGuid().ToString();
                 HttpListenerContext context = httpobj.EndGetContext(ar);//准备获取上一次请求 
                 HttpListenerRequest request = context.Request;//获取客户端提交的数据
                 HttpListenerResponse response = context.Response;//获取返回数据
@@ -101,32 +100,27 @@ namespace GARVOZA.HaiRouAPI
                     case "/conveyor/taskStatusReport":
                         text = string.Format("AGV调用WCS    名称:taskStatusReport    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), json);
                         Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
-                        string response1 = HandleAgvRequest.taskStatueResponse(json);
-                        return response1;
+                        return HandleAgvRequest.taskStatueResponse(json);
 
                     case "/conveyor/errorMesReport":
                         text = string.Format("AGV调用WCS    名称:errorMesReport    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), json);
                         Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
-                        string response2 = HandleAgvRequest.ErrorMesResponse(json);
-                        return response2;
+                        return HandleAgvRequest.ErrorMesResponse(json);
                     //输送线请求放货，防止还未到位放下来    
                     case "/conveyor/unloadContainerReq":
                         text = string.Format("AGV调用WCS    名称:unloadContainerReq    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), json);
                         Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
-                        string response3 = HandleAgvRequest.PutBoxApply(json);
-                        return response3;
+                        return HandleAgvRequest.PutBoxApply(json);
 
                     case "/conveyor/unloadContainerFinish":
                         text = string.Format("AGV调用WCS    名称:unloadContainerFinish    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), json);
                         Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
-                        string response4 = HandleAgvRequest.PutBoxFinish(json);
-                        return response4;
+                        return HandleAgvRequest.PutBoxFinish(json);
                     //取箱完成
                     case "/conveyor/loadContainerFinish":
                         text = string.Format("AGV调用WCS    名称:loadContainerFinish    接口时间{0}:\n,内容:{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), json);
                         Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
-                        string response5 = HandleAgvRequest.TaskBoxFinish(json);
-                        return response5;
+                        return HandleAgvRequest.TaskBoxFinish(json);
                 }
                 return "";
 
@@ -158,11 +152,11 @@ namespace GARVOZA.HaiRouAPI
 
                 WebClient client = new WebClient();
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                string Quest = client.UploadString(url, jsonmodel);
-                text = string.Format("AGV返回接口时间{0}:\n{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), Quest);
+                string reply = client.UploadString(url, jsonmodel);
+                text = string.Format("AGV返回接口时间{0}:\n{1}\n", DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss:fff"), reply);
                 Common.LogUtil.WriteLogNoTime(@"D:\AGV通讯日志", "", text);
 
-                return Quest;
+                return reply;
             }
             catch (Exception ex)
             {

@@ -26,11 +26,9 @@ namespace GARVOZA.HaiRouAPI
             robotStatue.RobotsCodes = lists;
 
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(robotStatue);
-            string Quest = HttpServer.sendJsonToService(url, json, "getRobotStatue");
+            string reply = HttpServer.sendJsonToService(url, json, "getRobotStatue");
 
-             robot re=  Newtonsoft.Json.JsonConvert.DeserializeObject<robot>(Quest);
-
-            return re;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<robot>(reply);
         }
         /// <summary>
         /// GV任务下达
@@ -78,8 +76,8 @@ namespace GARVOZA.HaiRouAPI
                 taskApply.tasks = tasks;
             }
             json = Newtonsoft.Json.JsonConvert.SerializeObject(taskApply);
-            string Quest = HttpServer.sendJsonToService(url, json, "SendTaskToAgv");
-             return  Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+            string reply = HttpServer.sendJsonToService(url, json, "SendTaskToAgv");
+             return  Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
 
 
@@ -101,10 +99,10 @@ namespace GARVOZA.HaiRouAPI
         
 
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(taskApply);
-            string Quest = HttpServer.sendJsonToService(url, json, "SendTaskToAgv");
+            string reply = HttpServer.sendJsonToService(url, json, "SendTaskToAgv");
 
 
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
 
         /// <summary>
@@ -121,10 +119,10 @@ namespace GARVOZA.HaiRouAPI
             string url = rcsip + "/wms/createActionTask";
 
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(tasks);
-            string Quest = HttpServer.sendJsonToService(url, json, "SendTaskToAgv4Inv");
+            string reply = HttpServer.sendJsonToService(url, json, "SendTaskToAgv4Inv");
 
 
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
 
         /// <summary>
@@ -142,9 +140,9 @@ namespace GARVOZA.HaiRouAPI
             taskCancel.taskCodes = tasks;
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(taskCancel);
 
-            string Quest = HttpServer.sendJsonToService(url, json, "SendCancelToAgv");
+            string reply = HttpServer.sendJsonToService(url, json, "SendCancelToAgv");
          
-            return   Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+            return   Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
 
         //单独测试料箱到达接口
@@ -156,9 +154,9 @@ namespace GARVOZA.HaiRouAPI
             containerArrived.containerCode = containercode;
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(containerArrived);
 
-            string Quest = HttpServer.sendJsonToService(url, json, "boxArrive");
+            string reply = HttpServer.sendJsonToService(url, json, "boxArrive");
 
-           return Newtonsoft.Json.JsonConvert.DeserializeObject<ContainerArrivedRes>(Quest);
+           return Newtonsoft.Json.JsonConvert.DeserializeObject<ContainerArrivedRes>(reply);
         }
         /// <summary>
         /// 测试让机器人出发
@@ -171,16 +169,16 @@ namespace GARVOZA.HaiRouAPI
             letRobotGo.robotCode = "kubot-1";
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(letRobotGo);
 
-            string Quest = HttpServer.sendJsonToService(url, json, "letGo");
+            string reply = HttpServer.sendJsonToService(url, json, "letGo");
             
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
 
         public static ApplyResult TestSingleLoadTask()
         {
-            ApplyResult res = ContainerCrteate("343810010264");
-            ApplyResult res1 = TestBoxArrive("1-1", "343810010264");//到达位置
-            if (res1.code.ToString() == "0")
+            ContainerCreate("343810010264");
+            ApplyResult arrived = TestBoxArrive("1-1", "343810010264");//到达位置
+            if (arrived.code.ToString() == "0")
             {
                 string url = rcsip + "/wms/createActionTask";
                 HaiRouModel.Inv.CreateActionTask tasks = new HaiRouModel.Inv.CreateActionTask();
@@ -197,8 +195,8 @@ namespace GARVOZA.HaiRouAPI
                 task.Add(t);
                 tasks.tasks = task;
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(tasks);
-                string Quest = HttpServer.sendJsonToService(url, json, "test");
-                return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+                string reply = HttpServer.sendJsonToService(url, json, "test");
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
             }
             else
             {
@@ -226,11 +224,11 @@ namespace GARVOZA.HaiRouAPI
                     task.Add(t);
                     tasks.tasks = task;
                     string json = Newtonsoft.Json.JsonConvert.SerializeObject(tasks);
-                    string Quest = HttpServer.sendJsonToService(url, json, "test");
-                    return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+                    string reply = HttpServer.sendJsonToService(url, json, "test");
+                    return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
 
-        public static ApplyResult ContainerCrteate(string containercode)
+        public static ApplyResult ContainerCreate(string containercode)
         {
             string url = rcsip + "/container/add";
             ContainerAdds tasks = new ContainerAdds();
@@ -242,9 +240,9 @@ namespace GARVOZA.HaiRouAPI
             tasks.containerAdds = c;
            
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(tasks);
-            string Quest = HttpServer.sendJsonToService(url, json, "test");
+            string reply = HttpServer.sendJsonToService(url, json, "test");
          
-            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(Quest);
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ApplyResult>(reply);
         }
     }
 }

@@ -159,7 +159,7 @@ namespace GARVOZA.Tests
             Assert.Equal("0", SendDataToAgv.SendTasksToAgv(list).code);
             var action = new HaiRouAPI.HaiRouModel.Inv.CreateActionTask { robotCode = "kubot-1", tasks = new List<HaiRouAPI.HaiRouModel.Inv.task> { new HaiRouAPI.HaiRouModel.Inv.task { taskCode = "A" + stamp } } };
             Assert.Equal("0", SendDataToAgv.SendTasksToAgv(action).code);
-            Assert.Equal("0", SendDataToAgv.ContainerCrteate("C" + stamp).code);
+            Assert.Equal("0", SendDataToAgv.ContainerCreate("C" + stamp).code);
             Assert.Equal("0", SendDataToAgv.TestBoxArrive("1-2", "C" + stamp).code);
             Assert.Equal("1", SendDataToAgv.TestBoxArrive("1-2", "C" + stamp).code);
             Assert.Equal("0", SendDataToAgv.LetGo().code);
