@@ -77,7 +77,6 @@ namespace GARVOZA.Tests
             return XmlSerialization.DeSerialize<getFreeLocNum.DATA>(xml).LANE_LIST.Sum(l => int.Parse(l.FREE_LOC_NUM));
         }
 
-        // M1
         [Fact]
         public void Platform_CallsTheWmsServiceAndReadsItsReplies()
         {
@@ -122,7 +121,6 @@ namespace GARVOZA.Tests
             }
         }
 
-        // M2
         [Fact]
         public void StartIn_CreatesTheTaskAndQueuesOtherOrders()
         {
@@ -278,7 +276,6 @@ namespace GARVOZA.Tests
             AssertWarehouse("0", "", "FREE");
         }
 
-        // M3
         [Fact]
         public void EquipStatus_AnswersDevicesOrAFormatError()
         {
@@ -297,7 +294,6 @@ namespace GARVOZA.Tests
             Assert.Contains(XmlSerialization.DeSerialize<getWhEquipStatus.DATA>(xml).DETAIL_LIST, d => d.DEVICE_NO == "12004");
         }
 
-        // M4
         [Fact]
         public void LocationNumbers_ConvertBothWays()
         {
@@ -311,7 +307,6 @@ namespace GARVOZA.Tests
             Assert.Throws<FormatException>(() => Base.getWCS_LOC_NO("A1"));
         }
 
-        // M5
         [Fact]
         public void StringUtil_PinyinSplitAndRows()
         {
@@ -370,7 +365,6 @@ namespace GARVOZA.Tests
             Assert.Equal("未找到对应任务。", r);
         }
 
-        // M6
         [Fact]
         public void WcfHelper_BuildsBindingsAndChannels()
         {
