@@ -64,9 +64,9 @@ namespace GARVOZA.MdsAPI.WCS
             {
                 // 设置出参的状态信息以及调用正确或者失败的情况
                 if (rtn)
-                    _outPara.RESULT_FLAG = ((int)Enum.RESULT_FLAG.Success).ToString("d");
+                    _outPara.RESULT_FLAG = Enum.RESULT_FLAG.Success.ToString("d");
                 else
-                    _outPara.RESULT_FLAG = ((int)Enum.RESULT_FLAG.Fail).ToString("d");
+                    _outPara.RESULT_FLAG = Enum.RESULT_FLAG.Fail.ToString("d");
                 
                 // 错误信息
                 _outPara.ERROR_INFO = sErrorInfo;

@@ -45,7 +45,7 @@ namespace GARVOZA.MdsAPI.WMS
                     // Success requires RESULT_FLAG to equal the numeric text of
                     // RESULT_FLAG.Success; a missing flag throws and is reported as failure
                     // through the catch.
-                    rtn = _outPara.RESULT_FLAG.Equals(((int)Enum.RESULT_FLAG.Success).ToString("d"));
+                    rtn = _outPara.RESULT_FLAG.Equals(Enum.RESULT_FLAG.Success.ToString("d"));
                     sResult = sOutPara;
                 }
             }

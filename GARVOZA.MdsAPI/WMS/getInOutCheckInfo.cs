@@ -50,7 +50,7 @@ namespace GARVOZA.MdsAPI.WMS
                     _outPara = DeSerialize<DATA>(sOutPara);
                     // On success sResult carries the full reply XML, and the caller reads
                     // BOX_TYPE, IS_LASTBOX, IS_RESTACK and the other fields from it.
-                    rtn = _outPara.RESULT_FLAG.Equals(((int)Enum.RESULT_FLAG.Success).ToString("d"));
+                    rtn = _outPara.RESULT_FLAG.Equals(Enum.RESULT_FLAG.Success.ToString("d"));
                     sResult = sOutPara;
                 }
             }

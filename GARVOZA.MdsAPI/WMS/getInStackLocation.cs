@@ -43,7 +43,7 @@ namespace GARVOZA.MdsAPI.WMS
                     _outPara = DeSerialize<DATA>(sOutPara);
                     // On success the allocated location is in sResult as XML, in the platform's
                     // form; the converted WCS form is kept only in the private _outPara.
-                    rtn = _outPara.RESULT_FLAG.Equals(((int)Enum.RESULT_FLAG.Success).ToString("d"));
+                    rtn = _outPara.RESULT_FLAG.Equals(Enum.RESULT_FLAG.Success.ToString("d"));
                     sResult = sOutPara;
                 }
             }

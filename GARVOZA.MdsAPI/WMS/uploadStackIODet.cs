@@ -45,7 +45,7 @@ namespace GARVOZA.MdsAPI.WMS
                     _outPara = DeSerialize<DATA>(sOutPara);
                     // The reply DATA has no fields beyond the OutPara base, so success depends on
                     // RESULT_FLAG alone.
-                    rtn = _outPara.RESULT_FLAG.Equals(((int)Enum.RESULT_FLAG.Success).ToString("d"));
+                    rtn = _outPara.RESULT_FLAG.Equals(Enum.RESULT_FLAG.Success.ToString("d"));
                     sResult = sOutPara;
                 }
             }

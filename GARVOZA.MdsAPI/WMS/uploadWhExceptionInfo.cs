@@ -44,7 +44,7 @@ namespace GARVOZA.MdsAPI.WMS
                 {
                     _outPara = DeSerialize<DATA>(sOutPara);
                     // DATA adds no fields, so the outcome is decided by RESULT_FLAG alone.
-                    rtn = _outPara.RESULT_FLAG.Equals(((int)Enum.RESULT_FLAG.Success).ToString("d"));
+                    rtn = _outPara.RESULT_FLAG.Equals(Enum.RESULT_FLAG.Success.ToString("d"));
                     sResult = sOutPara;
                 }
             }
