@@ -238,11 +238,11 @@ namespace GARVOZA.MdsAPI
 
                 foreach (LOCATION loc in LOC_LIST)
                 {
-                    string strSql1, strSql2, task_id;
+                    string strSql1, strSql2, strStartLane;
                     //出入库类型
                     string strType = "2";
                     string strLineW = "-";
-                    string strEndDeivce = PLATFORM_NO;
+                    string strEndDevice = PLATFORM_NO;
                     string strEndCell = "-";
                     DataSet dsCell;
                     //优先级
@@ -261,14 +261,14 @@ namespace GARVOZA.MdsAPI
                         return false;
                     }
                     //起始巷道
-                    task_id = dsCell.Tables[0].Rows[0]["FLaneWay"].ToString();
+                    strStartLane = dsCell.Tables[0].Rows[0]["FLaneWay"].ToString();
 
-                    lineIndex = Convert.ToInt32(task_id);
+                    lineIndex = Convert.ToInt32(strStartLane);
 
                     // The stacker crane is looked up from the lane of the source cell.
                     stackIndex = Convert.ToInt32(DbHelperSQL.GetSingle("SELECT F_StackIndex FROM T_Base_LaneInfo WHERE (F_LaneDeviceIndex = " + lineIndex + ")"));
                     //查询路径
-                    strSql2 = "SELECT F_RouteID FROM T_Base_Route WHERE (F_StartDevice = " + task_id + ") AND (F_EndDevice = " + Convert.ToInt32(strEndDeivce) + ")";
+                    strSql2 = "SELECT F_RouteID FROM T_Base_Route WHERE (F_StartDevice = " + strStartLane + ") AND (F_EndDevice = " + Convert.ToInt32(strEndDevice) + ")";
                     dsCell = DbHelperSQL.Query(strSql2).Tables[0].DataSet;
                     if (dsCell.Tables[0].DefaultView.Count > 0)
                     {
@@ -289,7 +289,7 @@ namespace GARVOZA.MdsAPI
                         // Type "03" is sent with SENDOUT_TYPE 2, every other type with 1.
                         if (EQUIP_TYPE == "03")
                             outType = 2;
-                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID,SENDOUT_TYPE) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + task_id + "','" + strLineW + "','" + GetWarehouseIndex() + "','" + SqlText(strEndDeivce) + "','" + strEndCell + "'," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "'," + outType + ")";
+                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID,SENDOUT_TYPE) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strStartLane + "','" + strLineW + "','" + GetWarehouseIndex() + "','" + SqlText(strEndDevice) + "','" + strEndCell + "'," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "'," + outType + ")";
                         DbHelperSQL.ExecuteSql(strSql1);
                     }
                     else
@@ -397,7 +397,7 @@ namespace GARVOZA.MdsAPI
 
             foreach (LOCATION loc in LOC_LIST)
             {
-                string strSql1, strSql2;
+                string strSql1, strStartLane;
                 //出入库类型
                 string strType = "5";
                 string strLineW = "-";
@@ -414,9 +414,9 @@ namespace GARVOZA.MdsAPI
                     return false;
                 }
                 //起始巷道
-                strSql2 = dsCell.Tables[0].Rows[0]["FLaneWay"].ToString();
+                strStartLane = dsCell.Tables[0].Rows[0]["FLaneWay"].ToString();
 
-                lineIndex = Convert.ToInt32(strSql2);
+                lineIndex = Convert.ToInt32(strStartLane);
 
                 //写入manage_task表
                 {
@@ -433,7 +433,7 @@ namespace GARVOZA.MdsAPI
                         intStartLayer = Convert.ToInt32(strLoc.Substring(6, 2));
                         // The end device is '0' and the end cell is empty, since the count has no
                         // destination station.
-                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strSql2 + "','" + strLineW + "','" + GetWarehouseIndex() + "','0'," + "''," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "')";
+                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strStartLane + "','" + strLineW + "','" + GetWarehouseIndex() + "','0'," + "''," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "')";
                         DbHelperSQL.ExecuteSql(strSql1);
                     }
                     catch (Exception ex)
