@@ -241,7 +241,7 @@ namespace GARVOZA.MdsAPI
                     string strSql1, strSql2, strStartLane;
                     //出入库类型
                     string strType = "2";
-                    string strLineW = "-";
+                    string strStartCell = "-";
                     string strEndDevice = PLATFORM_NO;
                     string strEndCell = "-";
                     DataSet dsCell;
@@ -249,10 +249,10 @@ namespace GARVOZA.MdsAPI
                     string strPriority = "-";
                     int lineIndex = 0;
                     int stackIndex = 0;
-                    strLineW = loc.LOC_NO;
+                    strStartCell = loc.LOC_NO;
                     // LOC_NO here is already in the converted form; cells with status -1 count as
                     // unavailable.
-                    dsCell = DbHelperSQL.Query("SELECT * FROM ST_CELL where FCELLSTATUS<> '-1' and FCELLCODE='" + strLineW + "'");
+                    dsCell = DbHelperSQL.Query("SELECT * FROM ST_CELL where FCELLSTATUS<> '-1' and FCELLCODE='" + strStartCell + "'");
                     // A failure here returns after tasks for earlier locations have already been
                     // inserted; the warehouse row is left unchanged.
                     if (dsCell.Tables[0].Rows.Count == 0)
@@ -280,16 +280,15 @@ namespace GARVOZA.MdsAPI
                         int intMaxIdx = GetAutoManageIdx();
                         int intStartCol = 0;
                         int intStartLayer = 0;
-                        string strLoc = strLineW;
                         // Column and layer are read from fixed positions of "rank-layer-col", e.g.
                         // "05-03-02" gives 03 and 02 in that order.
-                        intStartCol = Convert.ToInt32(strLoc.Substring(3, 2));
-                        intStartLayer = Convert.ToInt32(strLoc.Substring(6, 2));
+                        intStartCol = Convert.ToInt32(strStartCell.Substring(3, 2));
+                        intStartLayer = Convert.ToInt32(strStartCell.Substring(6, 2));
                         int outType = 1;
                         // Type "03" is sent with SENDOUT_TYPE 2, every other type with 1.
                         if (EQUIP_TYPE == "03")
                             outType = 2;
-                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID,SENDOUT_TYPE) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strStartLane + "','" + strLineW + "','" + GetWarehouseIndex() + "','" + SqlText(strEndDevice) + "','" + strEndCell + "'," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "'," + outType + ")";
+                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID,SENDOUT_TYPE) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strStartLane + "','" + strStartCell + "','" + GetWarehouseIndex() + "','" + SqlText(strEndDevice) + "','" + strEndCell + "'," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "'," + outType + ")";
                         DbHelperSQL.ExecuteSql(strSql1);
                     }
                     else
@@ -400,14 +399,14 @@ namespace GARVOZA.MdsAPI
                 string strSql1, strStartLane;
                 //出入库类型
                 string strType = "5";
-                string strLineW = "-";
+                string strStartCell = "-";
                 DataSet dsCell;
                 //优先级
                 string strPriority = "-";
                 int lineIndex = 0;
                 int stackIndex = 0;
-                strLineW = loc.LOC_NO;
-                dsCell = DbHelperSQL.Query("SELECT * FROM ST_CELL where FCELLSTATUS<> '-1' and FCELLCODE='" + strLineW + "'");
+                strStartCell = loc.LOC_NO;
+                dsCell = DbHelperSQL.Query("SELECT * FROM ST_CELL where FCELLSTATUS<> '-1' and FCELLCODE='" + strStartCell + "'");
                 if (dsCell.Tables[0].Rows.Count == 0)
                 {
                     sResult = "起始位置和起始货位编码在数据库中没有记录或货位不可用！";
@@ -428,12 +427,11 @@ namespace GARVOZA.MdsAPI
                         int intMaxIdx = GetAutoManageIdx();
                         int intStartCol = 0;
                         int intStartLayer = 0;
-                        string strLoc = strLineW;
-                        intStartCol = Convert.ToInt32(strLoc.Substring(3, 2));
-                        intStartLayer = Convert.ToInt32(strLoc.Substring(6, 2));
+                        intStartCol = Convert.ToInt32(strStartCell.Substring(3, 2));
+                        intStartLayer = Convert.ToInt32(strStartCell.Substring(6, 2));
                         // The end device is '0' and the end cell is empty, since the count has no
                         // destination station.
-                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strStartLane + "','" + strLineW + "','" + GetWarehouseIndex() + "','0'," + "''," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "')";
+                        strSql1 = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,BOX_QUANTITY,UNPACK_QUANTITY,FStartCol,FStartLayer,FMANAGEID) values(" + intMaxIdx + ",'" + SqlText(loc.PALLET_CODE) + "','" + strType + "',1,'" + GetWarehouseIndex() + "','" + strStartLane + "','" + strStartCell + "','" + GetWarehouseIndex() + "','0'," + "''," + lineIndex + "," + stackIndex + ",'" + strPriority + "','" + strBegTime + "',1,1," + intStartCol + "," + intStartLayer + ",'" + SqlText(TASK_NO) + "')";
                         DbHelperSQL.ExecuteSql(strSql1);
                     }
                     catch (Exception ex)
