@@ -619,14 +619,14 @@ namespace GARVOZA.MdsAPI
                             // The order is freed only when station 12032 reports no goods and
                             // station 12004 holds no source cell code.
                             DataView dv2 = DbHelperSQL.Query("select * from t_base_plc_ask where f_bindingdevice=12032").Tables[0].DefaultView;
-                            bool b1;
+                            bool blnNoGoods;
                             // A null goods flag is treated as having goods, which keeps the order
                             // STOPPING.
                             if (dv2[0]["f_HAVE_GOODS"] != DBNull.Value)
-                                b1 = !(bool)dv2[0]["F_HAVE_GOODS"];
+                                blnNoGoods = !(bool)dv2[0]["F_HAVE_GOODS"];
                             else
-                                b1 = false;
-                            if (b1)
+                                blnNoGoods = false;
+                            if (blnNoGoods)
                             {
                                 DataView dv3 = DbHelperSQL.Query("select SOURCE_CELL_CODE from IO_RFID where STATION_CODE='12004' and not SOURCE_CELL_CODE='' and SOURCE_CELL_CODE is not null").Tables[0].DefaultView;
                                 if (dv3.Count == 0)
