@@ -240,7 +240,7 @@ namespace GARVOZA.MdsAPI
                 {
                     string strSql1, strSql2, strStartLane;
                     //出入库类型
-                    string strType = "2";
+                    string strType = Enum.CONTROL_TYPE.Down.ToString("d");
                     string strStartCell = "-";
                     string strEndDevice = PLATFORM_NO;
                     string strEndCell = "-";
@@ -398,7 +398,7 @@ namespace GARVOZA.MdsAPI
             {
                 string strSql1, strStartLane;
                 //出入库类型
-                string strType = "5";
+                string strType = Enum.CONTROL_TYPE.Check.ToString("d");
                 string strStartCell = "-";
                 DataSet dsCell;
                 //优先级
