@@ -15,7 +15,7 @@ namespace GARVOZA.MdsAPI.Common
             return Create<T>(url, "WSHttpBinding");
         }
 
-        public static T Create<T>(string url, string bing)
+        public static T Create<T>(string url, string bindingName)
         {
             if (string.IsNullOrEmpty(url))
                 MessageBox.Show("连接服务失败！", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -23,7 +23,7 @@ namespace GARVOZA.MdsAPI.Common
             try
             {
                 EndpointAddress endpoint = new EndpointAddress(url);
-                System.ServiceModel.Channels.Binding binding = CreateBinding(bing);
+                System.ServiceModel.Channels.Binding binding = CreateBinding(bindingName);
 
                 ChannelFactory<T> channelFactory = new ChannelFactory<T>(
                     binding, endpoint);
