@@ -353,9 +353,7 @@ namespace GARVOZA.MdsAPI.Common
         /// <returns></returns>
         public static string GetHostName()
         {
-            // GetHostName already returns a string, so ToString only passes it through.
-            return Dns.GetHostName()
-              .ToString();
+            return Dns.GetHostName();
         }
 
         #endregion
@@ -454,10 +452,8 @@ namespace GARVOZA.MdsAPI.Common
         /// </summary>
         public static string GetConfig(string str)
         {
-            string result = str;
             AppSettingsReader settingReader = new AppSettingsReader();
-            result = settingReader.GetValue(str, typeof(string)).ToString().Trim();
-            return result;
+            return settingReader.GetValue(str, typeof(string)).ToString().Trim();
         }
         /// <summary>
         /// 设置程序config配置文件某个节下key的值
