@@ -615,13 +615,11 @@ namespace GARVOZA.MdsAPI.Common
                     foreach (System.Reflection.PropertyInfo pi in propertys)
                     {
                         // A null property value becomes DBNull when the row is loaded.
-                        object obj = pi.GetValue(list[i], null);
-                        tempList.Add(obj);
+                        tempList.Add(pi.GetValue(list[i], null));
                     }
-                    object[] array = tempList.ToArray();
                     // With true the rows are accepted, so their state is Unchanged rather than
                     // Added.
-                    result.LoadDataRow(array, true);
+                    result.LoadDataRow(tempList.ToArray(), true);
                 }
             }
             return result;
