@@ -714,7 +714,7 @@ namespace GARVOZA.MdsAPI.Common
         {
             // The called method must return something Convert.ToBoolean accepts. When no method
             // matches, the return value stays null and converts to false.
-            bool b = true;
+            bool blnRet = true;
             sResult = string.Empty;
             // The same list is used, not a copy: the added slot is visible to the caller and
             // counts in lsObj.Count from here on.
@@ -754,11 +754,11 @@ namespace GARVOZA.MdsAPI.Common
                     break;
                 }
             }
-            b = Convert.ToBoolean(retParam);
+            blnRet = Convert.ToBoolean(retParam);
             // The last element is the message slot. If the method leaves it null, ToString throws
             // a NullReferenceException.
             sResult = Parameters[lsObj.Count - 1].ToString();
-            return b;
+            return blnRet;
         }
         #endregion
 
