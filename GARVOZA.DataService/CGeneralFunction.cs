@@ -129,9 +129,9 @@ namespace GARVOZA.DataService
             z = GetZCoorFromMonitor(monitorIndex, devIndex, devOrder);
             x = GetXCoorFromMonitor(monitorIndex, devIndex, devOrder);
             y = GetYCoorFromMonitor(monitorIndex, devIndex, devOrder);
-            string WAREHOUSE = GetWAREHOUSEFromSTCELL(devIndex);
+            string warehouse = GetWAREHOUSEFromSTCELL(devIndex);
             int manTaskKind = GetManageTaskKindIndexFromMonitor(monitorIndex);
-            int manTaskKindIndex = GetManageTaskIndexfromMonitor(monitorIndex);
+            int manTask = GetManageTaskIndexfromMonitor(monitorIndex);
 
             DataView dv;
             // When no ST_CELL row matches, this becomes 0, which sends the decision to the
@@ -142,7 +142,7 @@ namespace GARVOZA.DataService
                 // Single quotes in the warehouse code are doubled so they stay inside the SQL
                 // literal. A null warehouse becomes an empty literal.
                 dv = DbHelperSQL.Query("SELECT FDoubleFork FROM ST_CELL " +
-                    "WHERE (FWAREHOUSE='" + (WAREHOUSE ?? "").Replace("'", "''") + "') and (F_Z = " + z.ToString() + ") AND (F_X = " + x.ToString() + ") AND (F_Y = " + y.ToString() + ")").Tables[0].DefaultView;
+                    "WHERE (FWAREHOUSE='" + (warehouse ?? "").Replace("'", "''") + "') and (F_Z = " + z.ToString() + ") AND (F_X = " + x.ToString() + ") AND (F_Y = " + y.ToString() + ")").Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
                     doubleFork = Convert.ToInt32(dv[0][0]);
@@ -161,19 +161,19 @@ namespace GARVOZA.DataService
                         // the higher coordinate at the first axis where they differ gets 1. For
                         // example, x=12 with partner x1=11 gives 1, and x=12 with partner x1=13
                         // gives 0.
-                        int x1 = GetDoubleForkX(manTaskKind, manTaskKindIndex, devIndex, devOrder);
+                        int x1 = GetDoubleForkX(manTaskKind, manTask, devIndex, devOrder);
                         if (x1 != -1)
                         {
                             if (x1 == x)
                             {
-                                int y1 = GetDoubleForkY(manTaskKind, manTaskKindIndex, devIndex, devOrder);
+                                int y1 = GetDoubleForkY(manTaskKind, manTask, devIndex, devOrder);
                                 // A missing partner Y (-1) leaves the result at 0, which was set
                                 // from the cell code.
                                 if (y1 != -1)
                                 {
                                     if (y1 == y)
                                     {
-                                        int z1 = GetDoubleForkZ(manTaskKind, manTaskKindIndex, devIndex, devOrder);
+                                        int z1 = GetDoubleForkZ(manTaskKind, manTask, devIndex, devOrder);
                                         if (z1 != -1)
                                         {
                                             // When X, Y and Z are all equal, neither branch runs
