@@ -522,8 +522,8 @@ namespace GARVOZA.DataService
             // the task at the higher X column is also the one with the higher F_UseAwayFork value.
             // That means their forks extend away from each other.
             DataView dv;
+            Char useAwayFork1 = '0';
             Char useAwayFork = '0';
-            Char otherUseAwayFork = '0';
             string strx = "F_NumParam2";
             string strY = "F_NumParam3";
             string strZ = "F_NumParam1";
@@ -560,15 +560,12 @@ namespace GARVOZA.DataService
                 dv = DbHelperSQL.Query(strSql).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    // Despite their names, x1 and x receive the Z column, y1 and y the X column,
-                    // and z1 and z the Y column. The comparison below uses y and y1, so it
-                    // compares X positions.
-                    x1 = Convert.ToInt32(dv[0][strZ]);
-                    y1 = Convert.ToInt32(dv[0][strx]);
-                    z1 = Convert.ToInt32(dv[0][strY]);
+                    z1 = Convert.ToInt32(dv[0][strZ]);
+                    x1 = Convert.ToInt32(dv[0][strx]);
+                    y1 = Convert.ToInt32(dv[0][strY]);
                     // Convert.ToChar needs a one-character string or a numeric code. Any other
                     // value makes it throw, and the exception is rethrown to the caller.
-                    useAwayFork = Convert.ToChar(dv[0]["F_UseAwayFork"]);
+                    useAwayFork1 = Convert.ToChar(dv[0]["F_UseAwayFork"]);
                 }
                 else
                 {
@@ -580,10 +577,10 @@ namespace GARVOZA.DataService
                     DataView dv1 = DbHelperSQL.Query(strSql).Tables[0].DefaultView;
                     if (dv1.Count > 0)
                     {
-                        x1 = Convert.ToInt32(dv1[0][strZ]);
-                        y1 = Convert.ToInt32(dv1[0][strx]);
-                        z1 = Convert.ToInt32(dv1[0][strY]);
-                        useAwayFork = Convert.ToChar(dv1[0]["F_UseAwayFork"]);
+                        z1 = Convert.ToInt32(dv1[0][strZ]);
+                        x1 = Convert.ToInt32(dv1[0][strx]);
+                        y1 = Convert.ToInt32(dv1[0][strY]);
+                        useAwayFork1 = Convert.ToChar(dv1[0]["F_UseAwayFork"]);
                     }
                 }
 
@@ -605,15 +602,15 @@ namespace GARVOZA.DataService
 
                 if (dv2.Count > 0)
                 {
-                    x = Convert.ToInt32(dv2[0][strZ]);
-                    y = Convert.ToInt32(dv2[0][strx]);
-                    z = Convert.ToInt32(dv2[0][strY]);
-                    otherUseAwayFork = Convert.ToChar(dv2[0]["F_UseAwayFork"]);
+                    z = Convert.ToInt32(dv2[0][strZ]);
+                    x = Convert.ToInt32(dv2[0][strx]);
+                    y = Convert.ToInt32(dv2[0][strY]);
+                    useAwayFork = Convert.ToChar(dv2[0]["F_UseAwayFork"]);
 
                     // The char comparison is ordinal. For example, partner X 5 with '0' and own X
                     // 6 with '1' gives true. Equal X values, or equal F_UseAwayFork values, give
                     // false.
-                    if ((y > y1 && otherUseAwayFork > useAwayFork) || (y1 > y && useAwayFork > otherUseAwayFork))
+                    if ((x > x1 && useAwayFork > useAwayFork1) || (x1 > x && useAwayFork1 > useAwayFork))
                     {
                         return true;
                     }
