@@ -666,8 +666,8 @@ namespace GARVOZA.DataService
             {
                 int seq1 = 0;
                 int seq = 0;
-                int ifChanelLeft = 0;
-                int ifChanelLeft1 = 0;
+                int ifChannelLeft2 = 0;
+                int ifChannelLeft1 = 0;
                 int devIndex1 = -1;
                 int devIndex2 = -1;
                 string strSql = "SELECT " + strName + " FROM T_Manage_Task,T_Monitor_Task " +
@@ -747,7 +747,7 @@ namespace GARVOZA.DataService
                     if (dv.Count > 0)
                     {
                         useAwayFork2 = Convert.ToInt32(dv[0]["F_UseAwayFork"]);
-                        ifChanelLeft = Convert.ToInt32(dv[0]["F_IfChannelLeft"]);
+                        ifChannelLeft2 = Convert.ToInt32(dv[0]["F_IfChannelLeft"]);
                     }
                     else
                     {
@@ -761,7 +761,7 @@ namespace GARVOZA.DataService
                     if (dv.Count > 0)
                     {
                         useAwayFork1 = Convert.ToInt32(dv[0]["F_UseAwayFork"]);
-                        ifChanelLeft1 = Convert.ToInt32(dv[0]["F_IfChannelLeft"]);
+                        ifChannelLeft1 = Convert.ToInt32(dv[0]["F_IfChannelLeft"]);
                     }
                     else
                     {
@@ -771,7 +771,7 @@ namespace GARVOZA.DataService
                     // Both gates must be on the same channel side, and the gate with the higher
                     // sequence must also have the higher F_UseAwayFork. For example, own seq 3
                     // with fork 1 against partner seq 2 with fork 0 on the same side gives true.
-                    if (((seq > seq1 && useAwayFork1 > useAwayFork2 && (ifChanelLeft == ifChanelLeft1)) || (seq1 > seq && useAwayFork2 > useAwayFork1 && (ifChanelLeft == ifChanelLeft1))))
+                    if (((seq > seq1 && useAwayFork1 > useAwayFork2 && (ifChannelLeft2 == ifChannelLeft1)) || (seq1 > seq && useAwayFork2 > useAwayFork1 && (ifChannelLeft2 == ifChannelLeft1))))
                     {
                         return true;
                     }
