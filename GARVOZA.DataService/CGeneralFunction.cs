@@ -1170,9 +1170,9 @@ namespace GARVOZA.DataService
             try
             {
                 // Rows whose command index is NULL are excluded, so those also return -1.
-                string msg = "select F_DeviceCommandIndex from T_Monitor_Task where (F_DeviceCommandIndex IS NOT NULL) and F_MonitorIndex=" + MonitorIndex;
+                string sqlStr = "select F_DeviceCommandIndex from T_Monitor_Task where (F_DeviceCommandIndex IS NOT NULL) and F_MonitorIndex=" + MonitorIndex;
 
-                dv = DbHelperSQL.Query(msg).Tables[0].DefaultView;
+                dv = DbHelperSQL.Query(sqlStr).Tables[0].DefaultView;
 
                 if (dv.Count > 0)
                 {
@@ -1223,9 +1223,9 @@ namespace GARVOZA.DataService
             DataView dv;
             try
             {
-                string msg = "select F_DeviceIndex from T_Monitor_Task where (F_DeviceIndex IS NOT NULL) and F_MonitorIndex=" + MonitorIndex;
+                string sqlStr = "select F_DeviceIndex from T_Monitor_Task where (F_DeviceIndex IS NOT NULL) and F_MonitorIndex=" + MonitorIndex;
 
-                dv = DbHelperSQL.Query(msg).Tables[0].DefaultView;
+                dv = DbHelperSQL.Query(sqlStr).Tables[0].DefaultView;
 
                 if (dv.Count > 0)
                 {
@@ -1254,9 +1254,9 @@ namespace GARVOZA.DataService
             try
             {
                 // A NULL or missing F_NumParam5 returns 0 boxes.
-                string msg = "select F_NumParam5 from T_Monitor_Task where (F_NumParam5 IS NOT NULL) and F_MonitorIndex=" + MonitorIndex;
+                string sqlStr = "select F_NumParam5 from T_Monitor_Task where (F_NumParam5 IS NOT NULL) and F_MonitorIndex=" + MonitorIndex;
 
-                dv = DbHelperSQL.Query(msg).Tables[0].DefaultView;
+                dv = DbHelperSQL.Query(sqlStr).Tables[0].DefaultView;
 
                 if (dv.Count > 0)
                 {
@@ -1289,9 +1289,9 @@ namespace GARVOZA.DataService
             {
                 // This joins only on FID, so the relative-control link is not followed. Returns 0
                 // when no joined row exists.
-                string msg = "select * from T_Manage_Task,T_Monitor_Task where T_Manage_Task.fid= T_Monitor_Task.F_ManageTaskIndex and F_MonitorIndex=" + MonitorIndex;
+                string sqlStr = "select * from T_Manage_Task,T_Monitor_Task where T_Manage_Task.fid= T_Monitor_Task.F_ManageTaskIndex and F_MonitorIndex=" + MonitorIndex;
 
-                dv = DbHelperSQL.Query(msg).Tables[0].DefaultView;
+                dv = DbHelperSQL.Query(sqlStr).Tables[0].DefaultView;
 
                 if (dv.Count > 0)
                 {
