@@ -90,7 +90,7 @@ namespace GARVOZA.DataService
             sResult = "";
             try
             {
-                string bYCPS = "-";
+                string useAwayFork = "-";
                 // Duplicate guard: any existing task with the same pallet barcode, whatever its
                 // state, blocks a new one. It reads before it inserts, so two calls at the same
                 // time can both pass.
@@ -105,9 +105,9 @@ namespace GARVOZA.DataService
                 string strStartName = "";
                 string strEndName = "";
                 char[] sep = { '-' };
-                int intStartKind = 0;
-                int intEndKind = 0;
-                string stackPalletKind = "-1";
+                int intStartDevice = 0;
+                int intEndDevice = 0;
+                string laneWay = "-1";
                 int stackIdx = -1;
                 int curStartRow = 0;
                 int curStartCol = 0;
@@ -122,7 +122,7 @@ namespace GARVOZA.DataService
                     dvtmp = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + START_DEVICE?.Replace("'", "''") + "'").Tables[0].DefaultView;
                     if (dvtmp.Count > 0)
                     {
-                        stackPalletKind = dvtmp[0]["FLaneWay"].ToString();
+                        laneWay = dvtmp[0]["FLaneWay"].ToString();
                         stackIdx = System.Convert.ToInt32(dvtmp[0]["FStack"]);
                         curStartRow = System.Convert.ToInt32(START_DEVICE.Substring(3, 2));
                         curStartCol = System.Convert.ToInt32(START_DEVICE.Substring(6, 2));
@@ -135,7 +135,7 @@ namespace GARVOZA.DataService
                     dvtmp = DbHelperSQL.Query("SELECT FLaneWay,FStack FROM ST_CELL where FCELLCODE='" + END_DEVICE?.Replace("'", "''") + "'").Tables[0].DefaultView;
                     if (dvtmp.Count > 0)
                     {
-                        stackPalletKind = dvtmp[0]["FLaneWay"].ToString();
+                        laneWay = dvtmp[0]["FLaneWay"].ToString();
                         stackIdx = System.Convert.ToInt32(dvtmp[0]["FStack"]);
                         curEndRow = System.Convert.ToInt32(END_DEVICE.Substring(3, 2));
                         curEndCol = System.Convert.ToInt32(END_DEVICE.Substring(6, 2));
@@ -148,7 +148,7 @@ namespace GARVOZA.DataService
                 //取调度任务起点和终点索引
                 if (Microsoft.VisualBasic.Information.IsNumeric(START_DEVICE))
                 {
-                    intStartKind = System.Convert.ToInt32(START_DEVICE);
+                    intStartDevice = System.Convert.ToInt32(START_DEVICE);
                     strStartName = "-";
                 }
                 else
@@ -156,7 +156,7 @@ namespace GARVOZA.DataService
                     val = DbHelperSQL.GetSingle("SELECT FLaneWay FROM ST_CELL where FCELLCODE='" + START_DEVICE?.Replace("'", "''") + "'");
                     if (val != null)
                     {
-                        intStartKind = System.Convert.ToInt32(val);
+                        intStartDevice = System.Convert.ToInt32(val);
                     }
                     else
                     {
@@ -167,19 +167,19 @@ namespace GARVOZA.DataService
                 }
                 if (Microsoft.VisualBasic.Information.IsNumeric(END_DEVICE))
                 {
-                    intEndKind = System.Convert.ToInt32(END_DEVICE);
+                    intEndDevice = System.Convert.ToInt32(END_DEVICE);
                     strEndName = "-";
                 }
                 else
                 {
-                    // An empty end leaves intEndKind at 0 and strEndName at "". A null END_DEVICE
+                    // An empty end leaves intEndDevice at 0 and strEndName at "". A null END_DEVICE
                     // passes this test and reaches GetSingle with an empty code.
                     if (END_DEVICE != "")
                     {
                         val = DbHelperSQL.GetSingle("SELECT FLaneWay FROM ST_CELL where FCELLCODE='" + END_DEVICE?.Replace("'", "''") + "'");
                         if (val != null)
                         {
-                            intEndKind = System.Convert.ToInt32(val);
+                            intEndDevice = System.Convert.ToInt32(val);
                         }
                         else
                         {
@@ -216,12 +216,12 @@ namespace GARVOZA.DataService
                 + "SENDOUT_TYPE,FStartCol,FStartLayer,FEndCol,FEndLayer,PICKUP_LOCATION,PICKUP_TYPE) VALUES ("
                 + ManageAutoIdx.ToString() + "," + ManageTaskKindIndex.ToString() + ",'" + TASK_NO?.Replace("'", "''") + "',0,'" + STOCK_BARCODE?.Replace("'", "''") + "',"
                 + "'" + CONTROL_TASK_TYPE?.Replace("'", "''") + "'," + TaskPriority.ToString() + ",'" + 0.ToString() + "','1',"
-                + "'" + strStartName?.Replace("'", "''") + "','" + intStartKind.ToString() + "','1',"
-                + "'" + strEndName?.Replace("'", "''") + "','" + intEndKind.ToString() + "','0',"
-                + "'" + 0.ToString() + "',''," + stackPalletKind + "," + stackIdx.ToString() + ",'" + bYCPS
+                + "'" + strStartName?.Replace("'", "''") + "','" + intStartDevice.ToString() + "','1',"
+                + "'" + strEndName?.Replace("'", "''") + "','" + intEndDevice.ToString() + "','0',"
+                + "'" + 0.ToString() + "',''," + laneWay + "," + stackIdx.ToString() + ",'" + useAwayFork
                 + "'," + deviceType + "," + curStartRow.ToString() + "," + curStartCol.ToString() + "," + curEndRow.ToString() + "," + curEndCol.ToString() + "," + PICKUP_LOCATION.ToString() + "," + (PICKUP_TYPE == "" ? "0" : PICKUP_TYPE) + ")";
-                int i = DbHelperSQL.ExecuteSql(strsql);
-                if (i == 0)
+                int rowsAffected = DbHelperSQL.ExecuteSql(strsql);
+                if (rowsAffected == 0)
                 {
                     sResult = "写入失败";
                     return false;
@@ -234,12 +234,12 @@ namespace GARVOZA.DataService
                     // left unchanged.
                     dvtmp = DbHelperSQL.Query("select F_Bindingdevice,F_Barcode from t_base_plc_ask where F_askkind=2").Tables[0].DefaultView;
                     //根据绑定设备在当前任务列表查询该终点的任务，如果存在，写入最后一箱备注
-                    for (int i2 = 0; i2 < dvtmp.Count; i2++)
+                    for (int i = 0; i < dvtmp.Count; i++)
                     {
-                        dv = DbHelperSQL.Query("select FID from t_manage_task where FENDDEVICE=" + dvtmp[i2]["f_bindingdevice"] ?.ToString()).Tables[0].DefaultView;//当前创建任务的终点
+                        dv = DbHelperSQL.Query("select FID from t_manage_task where FENDDEVICE=" + dvtmp[i]["f_bindingdevice"] ?.ToString()).Tables[0].DefaultView;//当前创建任务的终点
                         if (dv.Count != 0)
                         {
-                            DbHelperSQL.ExecuteSql("update T_MANAGE_TASK set LAST_BOX_REMARK=" + ManageAutoIdx.ToString() + " where LAST_BOX_REMARK is null and FENDDEVICE = '" + dvtmp[i2]["f_bindingdevice"] ?.ToString() + "'");
+                            DbHelperSQL.ExecuteSql("update T_MANAGE_TASK set LAST_BOX_REMARK=" + ManageAutoIdx.ToString() + " where LAST_BOX_REMARK is null and FENDDEVICE = '" + dvtmp[i]["f_bindingdevice"] ?.ToString() + "'");
                         }
                     }
                 }
