@@ -104,7 +104,6 @@ namespace GARVOZA.DataService
                 object val = null;
                 string strStartName = "";
                 string strEndName = "";
-                char[] sep = { '-' };
                 int intStartDevice = 0;
                 int intEndDevice = 0;
                 string laneWay = "-1";
@@ -189,7 +188,6 @@ namespace GARVOZA.DataService
                         strEndName = END_DEVICE;
                     }
                 }
-                int TaskPriority = TASK_LEVEL;//任务优先级
                 dvtmp = DbHelperSQL.Query("select F_EQUIP_TYPE from t_warehouse").Tables[0].DefaultView;
                 string deviceType = "1";
                 // Reads only the first warehouse row, and throws if T_Warehouse is empty.
@@ -215,10 +213,10 @@ namespace GARVOZA.DataService
                 + "FLANEWAY,FSTACK,FUseAwayFork,"
                 + "SENDOUT_TYPE,FStartCol,FStartLayer,FEndCol,FEndLayer,PICKUP_LOCATION,PICKUP_TYPE) VALUES ("
                 + ManageAutoIdx.ToString() + "," + ManageTaskKindIndex.ToString() + ",'" + TASK_NO?.Replace("'", "''") + "',0,'" + STOCK_BARCODE?.Replace("'", "''") + "',"
-                + "'" + CONTROL_TASK_TYPE?.Replace("'", "''") + "'," + TaskPriority.ToString() + ",'" + 0.ToString() + "','1',"
+                + "'" + CONTROL_TASK_TYPE?.Replace("'", "''") + "'," + TASK_LEVEL.ToString() + ",'0','1',"
                 + "'" + strStartName?.Replace("'", "''") + "','" + intStartDevice.ToString() + "','1',"
                 + "'" + strEndName?.Replace("'", "''") + "','" + intEndDevice.ToString() + "','0',"
-                + "'" + 0.ToString() + "',''," + laneWay + "," + stackIdx.ToString() + ",'" + useAwayFork
+                + "'0',''," + laneWay + "," + stackIdx.ToString() + ",'" + useAwayFork
                 + "'," + deviceType + "," + curStartRow.ToString() + "," + curStartCol.ToString() + "," + curEndRow.ToString() + "," + curEndCol.ToString() + "," + PICKUP_LOCATION.ToString() + "," + (PICKUP_TYPE == "" ? "0" : PICKUP_TYPE) + ")";
                 int rowsAffected = DbHelperSQL.ExecuteSql(strsql);
                 if (rowsAffected == 0)
