@@ -52,7 +52,6 @@ namespace GARVOZA.DataService
                 derr.ErrorIndex = System.Convert.ToInt32(dv[i]["F_ErrorIndex"]);
                 derr.DeviceErrorIndex = System.Convert.ToInt32(dv[i]["F_DeviceErrorIndex"]);
                 derr.DeviceKindIndex = System.Convert.ToInt32(dv[i]["F_DeviceKindIndex"]);
-                derr.DeviceErrorIndex = System.Convert.ToInt32(dv[i]["F_DeviceErrorIndex"]);
                 derr.ErrorName = dv[i]["F_ErrorName"].ToString();
                 derr.ErrorLevel = System.Convert.ToInt32(dv[i]["F_ErrorLevel"]);
                 derr.ManageStatus = System.Convert.ToInt32(dv[i]["F_ManageStatus"]);
@@ -210,7 +209,7 @@ namespace GARVOZA.DataService
                 }
                 if (dv[i]["F_DeviceVisual"] == System.DBNull.Value)
                 {
-                    devinfo.DeviceVisual = 0; ;
+                    devinfo.DeviceVisual = 0;
                 }
                 else
                 {
