@@ -7,7 +7,7 @@ using System;
 namespace GARVOZA.DataService
 {
     /// <summary>
-    /// IO口状态管理服务952
+    /// IO口状态管理服务
     /// </summary>
     public class IOControlService
     {
