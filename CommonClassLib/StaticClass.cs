@@ -226,8 +226,8 @@ namespace CommonClassLib
                      + "FSTATUS,FIntoStepOK,FREMARK,FLANEWAY,FSTACK,FUseAwayFork,SENDOUT_TYPE,"
                      + "FStartCol,FStartLayer,FEndCol,FEndLayer,PICKUP_LOCATION,PICKUP_TYPE,IS_PICKUP,IS_OUT,BOX_LABLE,LAST_BOX_REMARK) " +
                      "VALUES (" + _ManageIdx.ToString() + ",1,'" + SqlEscape(TASK_NO) + "',0,'" + SqlEscape(STOCK_BARCODE) + "','" + SqlEscape(CONTROL_TASK_TYPE) + "'," + TASK_LEVEL.ToString() + ",'"
-                     + "0" + "','1','" + SqlEscape(ISTARTCELL) + "','" + start_device.ToString() + "','1','" + SqlEscape(IEND) + "','" + end_device.ToString() + "','0','"
-                     + "0" + "','',"
+                     + "0','1','" + SqlEscape(ISTARTCELL) + "','" + start_device.ToString() + "','1','" + SqlEscape(IEND) + "','" + end_device.ToString() + "','0','"
+                     + "0','',"
                      + FLANEWAY + "," + FSTACK + ",'" + FUSEAWAYFORK + "'," + SENDOUT_TYPE + "," + ISCOLBEGIN.ToString() + "," + ISLAYERBEGIN.ToString() + "," + IECOLEND.ToString() + "," + IELAYEREND.ToString() + ","
                      + PICKUP_LOCATION.ToString() + "," + (PICKUP_TYPE == "" ? "0" : Convert.ToInt32(PICKUP_TYPE).ToString()) + "," + (IS_PICKUP ? 1 : 0).ToString() + "," + (IS_OUT ? 1 : 0).ToString() + ",'" + SqlEscape(BOX_LABLE) + "'," + (IS_LASTBOX ? 1 : 0).ToString() + ")";
 
