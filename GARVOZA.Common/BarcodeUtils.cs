@@ -102,7 +102,7 @@ namespace GARVOZA.Common
         ///<param name="imgCode">图像的十六进制代码</param>
         ///<param name="imgName">图像名称</param>
         /// <returns>返回命令字符串</returns>
-        public static string CreateBmpZLP(Bitmap img, string imgCode,string imgName)
+        public static string CreateBmpZPL(Bitmap img, string imgCode,string imgName)
         {
             //数据长度
             string dataLength = ((img.Size.Width / 8 + (img.Size.Width % 8 == 0 ? 0 : 1)) * img.Size.Height).ToString();
@@ -165,7 +165,7 @@ namespace GARVOZA.Common
                     }
 
                 }
-                // The newline after each row matches the per-row byte count that CreateBmpZLP
+                // The newline after each row matches the per-row byte count that CreateBmpZPL
                 // gives in its header.
                 sbImgCode.Append(Environment.NewLine);
             }

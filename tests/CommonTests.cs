@@ -41,7 +41,7 @@ namespace GARVOZA.Tests
             bmp.SetPixel(9, 1, Color.Black);
             string code = BarcodeUtils.ConvertImageToCode(bmp);
             Assert.Equal("8000" + Environment.NewLine + "0040" + Environment.NewLine, code);
-            Assert.Equal("~DGLOGO.GRF,4,2," + code, BarcodeUtils.CreateBmpZLP(bmp, code, "LOGO"));
+            Assert.Equal("~DGLOGO.GRF,4,2," + code, BarcodeUtils.CreateBmpZPL(bmp, code, "LOGO"));
             Assert.Equal("FF" + Environment.NewLine, BarcodeUtils.ConvertImageToCode(new Bitmap(8, 1)));
 
             using (var font = new Font(FontFamily.GenericSansSerif, 12))
